@@ -2536,18 +2536,15 @@ namespace CalnoTro
 			// MBOX file count
 			int filetoGetCount = variables.fileCount;
 			int count = 0;
-			// Inserts a 0 placeholder first, so the progress view has an entry before the full
-			// file scan completes.
-			variables.totItenCountlist.Insert(variables.fileCount, count);
 
 			// Opens a second read-only stream on the same file, independent of the export reader,
 			// so counting does not move the export's read position.
 			MboxrdStorageReader mboxFileReader = new MboxrdStorageReader(new FileStream(variables.mboxfilesList[filetoGetCount], FileMode.Open, FileAccess.Read),false);
 				count = mboxFileReader.GetTotalItemsCount ();
 			
-				// If the export loop has already advanced fileCount, this insert lands at the
-				// newer index rather than at filetoGetCount.
-				variables.totItenCountlist.Insert(variables.fileCount, count);
+				// Set at the file's own index, which the export loop's 0 placeholder holds, even
+				// when the export has already moved on to a later file.
+				variables.totItenCountlist[filetoGetCount] = count;
 			
 		}
 		/// <summary>

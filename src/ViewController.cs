@@ -819,7 +819,7 @@ namespace CalnoTro
             {
                 // Subfolders are always added as nodes, even when they hold no valid mailbox
                 // files.
-                Node child = new Node(Path.GetDirectoryName(item), n.Tag + Path.DirectorySeparatorChar + Path.GetFileName(item), item);
+                Node child = new Node(Path.GetFileName(item), n.Tag + Path.DirectorySeparatorChar + Path.GetFileName(item), item);
                 n.Tab2TableList.Add(child);
                 addNodes(child, item);
             }

@@ -1,0 +1,126 @@
+// Replacement for iText 7 over PdfSharpCore: only the members that Export.savetoPDF calls. A
+// PdfDocument made from a reader and a writer copies the read PDF to the writer's path on Close,
+// with the files added by AddFileAttachment embedded in it (the catalog's EmbeddedFiles name tree).
+using System.Collections.Generic;
+using System.Linq;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.IO;
+
+namespace iText.Kernel.Pdf
+{
+    public class PdfName
+    {
+    }
+
+    public class PdfDictionary
+    {
+    }
+
+    public class PdfVersion
+    {
+        public static readonly PdfVersion PDF_2_0 = new PdfVersion(20);
+
+        PdfVersion(int number) { Number = number; }
+
+        internal int Number { get; }
+    }
+
+    public class WriterProperties
+    {
+        internal PdfVersion Version { get; private set; }
+
+        public WriterProperties SetPdfVersion(PdfVersion version)
+        {
+            Version = version;
+            return this;
+        }
+    }
+
+    public class PdfReader
+    {
+        public PdfReader(string filename) { Path = filename; }
+
+        internal string Path { get; }
+    }
+
+    /// <summary>The path that the document is written to when it is closed.</summary>
+    public class PdfWriter
+    {
+        public PdfWriter(string filename, WriterProperties properties)
+        {
+            Path = filename;
+            Properties = properties;
+        }
+
+        internal string Path { get; }
+
+        internal WriterProperties Properties { get; }
+    }
+
+    public class PdfDocument
+    {
+        readonly PdfReader reader;
+        readonly PdfWriter writer;
+        readonly SortedDictionary<string, Filespec.PdfFileSpec> attachments = new SortedDictionary<string, Filespec.PdfFileSpec>(System.StringComparer.Ordinal);
+
+        public PdfDocument(PdfReader reader, PdfWriter writer)
+        {
+            this.reader = reader;
+            this.writer = writer;
+        }
+
+        public void AddFileAttachment(string key, Filespec.PdfFileSpec fs) => attachments[key] = fs;
+
+        public void Close()
+        {
+            var pdf = PdfSharpCore.Pdf.IO.PdfReader.Open(reader.Path, PdfDocumentOpenMode.Modify);
+            if (writer.Properties?.Version != null)
+                pdf.Version = writer.Properties.Version.Number;
+            var names = new PdfArray(pdf);
+            foreach (var (key, spec) in attachments)
+            {
+                var file = new PdfSharpCore.Pdf.PdfDictionary(pdf);
+                file.Elements["/Type"] = new PdfSharpCore.Pdf.PdfName("/EmbeddedFile");
+                file.CreateStream(spec.Bytes);
+                pdf.Internals.AddObject(file);
+                var embedded = new PdfSharpCore.Pdf.PdfDictionary(pdf);
+                embedded.Elements["/F"] = file.Reference;
+                var filespec = new PdfSharpCore.Pdf.PdfDictionary(pdf);
+                filespec.Elements["/Type"] = new PdfSharpCore.Pdf.PdfName("/Filespec");
+                filespec.Elements["/F"] = new PdfString(spec.FileDisplay);
+                filespec.Elements["/UF"] = new PdfString(spec.FileDisplay, PdfStringEncoding.Unicode);
+                filespec.Elements["/EF"] = embedded;
+                pdf.Internals.AddObject(filespec);
+                names.Elements.Add(new PdfString(key, PdfStringEncoding.Unicode));
+                names.Elements.Add(filespec.Reference);
+            }
+            var tree = new PdfSharpCore.Pdf.PdfDictionary(pdf);
+            tree.Elements["/Names"] = names;
+            var nameDictionary = new PdfSharpCore.Pdf.PdfDictionary(pdf);
+            nameDictionary.Elements["/EmbeddedFiles"] = tree;
+            pdf.Internals.Catalog.Elements["/Names"] = nameDictionary;
+            pdf.Save(writer.Path);
+        }
+    }
+}
+
+namespace iText.Kernel.Pdf.Filespec
+{
+    public class PdfFileSpec
+    {
+        internal byte[] Bytes { get; private set; }
+
+        internal string FileDisplay { get; private set; }
+
+        public static PdfFileSpec CreateEmbeddedFileSpec(PdfDocument doc, byte[] fileStore, string description, string fileDisplay, PdfName mimeType, PdfDictionary fileParameter, PdfName afRelationshipValue) =>
+            new PdfFileSpec { Bytes = fileStore, FileDisplay = fileDisplay };
+    }
+}
+
+namespace iText.Layout
+{
+    public class Document
+    {
+        public Document(Kernel.Pdf.PdfDocument pdfDoc) { }
+    }
+}
