@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using System.Text;
 using MimeKit;
+using MimeKit.IO;
+using MimeKit.IO.Filters;
 
 namespace Aspose.Email.Storage.Mbox
 {
@@ -29,7 +31,9 @@ namespace Aspose.Email.Storage.Mbox
         {
             this.stream = stream;
             this.leaveOpen = leaveOpen;
-            parser = new MimeParser(stream, MimeFormat.Mbox, true);
+            var unquoted = new FilteredStream(stream);
+            unquoted.Add(new UnquoteFilter());
+            parser = new MimeParser(unquoted, MimeFormat.Mbox);
         }
 
         public override MailMessage ReadNextMessage() => parser.IsEndOfStream ? null : new MailMessage(parser.ParseMessage());
@@ -53,6 +57,50 @@ namespace Aspose.Email.Storage.Mbox
         {
             if (!leaveOpen)
                 stream.Dispose();
+        }
+    }
+
+    /// <summary>Takes one '>' off the lines that start with '>'s and then "From ", as mboxrd quotes them.</summary>
+    sealed class UnquoteFilter : MimeFilterBase
+    {
+        static readonly byte[] from = Encoding.ASCII.GetBytes("From ");
+        bool lineStart = true;
+
+        protected override byte[] Filter(byte[] input, int startIndex, int length, out int outputIndex, out int outputLength, bool flush)
+        {
+            EnsureOutputSize(length, false);
+            int end = startIndex + length, count = 0;
+            for (int i = startIndex; i < end; i++)
+            {
+                if (lineStart && input[i] == (byte)'>')
+                {
+                    int j = i;
+                    while (j < end && input[j] == (byte)'>')
+                        j++;
+                    int k = 0;
+                    while (k < from.Length && j + k < end && input[j + k] == from[k])
+                        k++;
+                    if (k < from.Length && j + k == end && !flush)
+                    {
+                        // The line may still turn out to be quoted: wait for more input.
+                        SaveRemainingInput(input, i, end - i);
+                        break;
+                    }
+                    if (k == from.Length)
+                        i++;
+                }
+                OutputBuffer[count++] = input[i];
+                lineStart = input[i] == (byte)'\n';
+            }
+            outputIndex = 0;
+            outputLength = count;
+            return OutputBuffer;
+        }
+
+        public override void Reset()
+        {
+            lineStart = true;
+            base.Reset();
         }
     }
 
@@ -80,10 +128,11 @@ namespace Aspose.Email.Storage.Mbox
         {
             var mime = new MemoryStream();
             message.Mime.WriteTo(new FormatOptions { NewLineFormat = NewLineFormat.Unix }, mime);
+            var date = message.Mime.Date.UtcDateTime;
             var text = new StringBuilder("From ")
                 .Append(message.Mime.From.Mailboxes.FirstOrDefaultAddress() ?? "MAILER-DAEMON").Append(' ')
-                .Append(message.Mime.Date.UtcDateTime.ToString("ddd MMM d HH:mm:ss yyyy", System.Globalization.CultureInfo.InvariantCulture)).Append('\n');
-            foreach (var line in Encoding.Latin1.GetString(mime.ToArray()).Split('\n'))
+                .Append(FormattableString.Invariant($"{date:ddd MMM} {date.Day,2} {date:HH:mm:ss yyyy}")).Append('\n');
+            foreach (var line in Encoding.Latin1.GetString(mime.ToArray()).TrimEnd('\n').Split('\n'))
             {
                 if (line.TrimStart('>').StartsWith("From ", StringComparison.Ordinal))
                     text.Append('>');

@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using MimeKit;
+using Xunit;
+
+namespace CalnoTro.Tests
+{
+    /// <summary>The exports to files, run from the options tab as a user runs them.</summary>
+    public class ExportTests
+    {
+        /// <summary>mail/Inbox.mbox: a plain message, one with a non-ASCII subject, one with an
+        /// attachment; mail/sub/Archive.mbox: one with an attachment.</summary>
+        internal static string Mail(string home)
+        {
+            string mail = Path.Combine(home, "mail");
+            Data.Mailbox(mail, "Inbox.mbox", Data.Message(0), Data.Message(1, "Grüße aus Köln"), Data.Message(2, attachment: "notes.txt", cc: "Carol <carol@example.com>"));
+            Data.Mailbox(Path.Combine(mail, "sub"), "Archive.mbox", Data.Message(3, attachment: "report.txt"));
+            return mail;
+        }
+
+        internal static void ToOptions(App app, string folder)
+        {
+            app.Send("click Add Folders", folder);
+            WizardTests.ToTree(app);
+            app.Send("click Next");
+            app.ShowUntil("tab: optionsTab");
+        }
+
+        /// <summary>Exports, answers the completion alert and returns it.</summary>
+        internal static string Export(App app, params string[] options)
+        {
+            app.Send(options);
+            app.Send("click Next");
+            string seen = app.WaitFor("Alert: Conversion Completed");
+            seen += app.WaitFor("Buttons:");
+            // The progress timer refreshes the table every 100 ms while the alert is open.
+            Thread.Sleep(300);
+            app.Send("");
+            return seen;
+        }
+
+        /// <summary>The folder that the last export made under the destination.</summary>
+        internal static string Output(string destination) => Directory.GetDirectories(destination, "BrimeRel_*").OrderBy(Directory.GetLastWriteTime).Last();
+
+        static string Date(int number, string format) => new DateTimeOffset(2024, 1, 1, 10, 0, 0, TimeSpan.Zero).AddDays(number).LocalDateTime.ToString(format);
+
+        [Fact]
+        public void EmlFilesAreNamedByThePatternUnderTheTagPathAndTheRunIsLogged()
+        {
+            using var app = new App();
+            ToOptions(app, Mail(app.Home));
+            string alert = Export(app, "set exportType EML", "set fileNames From + Subject + Date (yyyy-mm-dd)");
+            string output = Output(app.Desktop);
+            Assert.Contains("Demo version will convert upto 25 emails from each MBOX files.", alert);
+
+            string inbox = Path.Combine(output, "mail", "Inbox");
+            Assert.Equal(new[] { "alice@example.com-Grüße aus Köln-" + Date(1, "yyyy-MM-dd") + "[1].eml", "alice@example.com-Message 0-" + Date(0, "yyyy-MM-dd") + "[0].eml",
+                "alice@example.com-Message 2-" + Date(2, "yyyy-MM-dd") + "[2].eml" }, Directory.GetFiles(inbox).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+            string eml = File.ReadAllText(Path.Combine(inbox, "alice@example.com-Message 0-" + Date(0, "yyyy-MM-dd") + "[0].eml"));
+            Assert.Contains("Subject: Message 0", eml);
+            Assert.Contains("\n>From the quoted line.", eml);
+            Assert.Single(Directory.GetFiles(Path.Combine(output, "mail", "sub", "Archive"), "*.eml"));
+
+            string log = File.ReadAllText(Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt"));
+            Assert.Contains("Saving Type : EML", log);
+            Assert.Contains("Path : " + Path.Combine(app.Home, "mail", "Inbox.mbox") + "\nTotal Messages Converted : 3/3", log);
+            Assert.Contains("Destination Path : " + output, log);
+            Assert.Contains("Conversion completed successfully", log);
+        }
+
+        [Fact]
+        public void HtmlAndMhtPagesHoldTheHeaderBlockAndBodyAndTheAttachmentsAreSaved()
+        {
+            using var app = new App();
+            ToOptions(app, Mail(app.Home));
+            Export(app, "set exportType HTML");
+            string output = Output(app.Desktop);
+            string inbox = Path.Combine(output, "mail", "Inbox");
+            string html = File.ReadAllText(Path.Combine(inbox, "Message 2-" + Date(2, "dd-MM-yyyy") + "[2].html"));
+            Assert.Matches("<b>From:</b> &quot;Alice Sender&quot; &lt;alice@example.com&gt;<br>\n<b>Sent:</b> .*<br>\n<b>To:</b> &quot;Bob Receiver&quot; &lt;bob@example.com&gt;<br>\n"
+                + "<b>Cc:</b> &quot;Carol&quot; &lt;carol@example.com&gt;<br>\n<b>Subject:</b> Message 2<br>\n<hr>\nBody of message 2.<br>\n&gt;From the quoted line.", html);
+            Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(inbox, "Attachments", "notes.txt")));
+            Assert.True(File.Exists(Path.Combine(output, "mail", "sub", "Archive", "Attachments", "report.txt")));
+
+            app.Send("click Back");
+            Export(app, "set exportType MHT");
+            string again = Output(app.Desktop);
+            Assert.Contains("table ExportTable - 2 row(s)", app.Show());
+            var mht = MimeMessage.Load(Path.Combine(again, "mail", "Inbox", "Grüße aus Köln-" + Date(1, "dd-MM-yyyy") + "[1].mht"));
+            Assert.Equal("Grüße aus Köln", mht.Subject);
+            Assert.Contains("<b>Subject:</b> Gr&#252;&#223;e aus K&#246;ln<br>", mht.HtmlBody);
+            Assert.Contains("Body of message 1.", mht.HtmlBody);
+        }
+
+        static string[] Subjects(string mbox)
+        {
+            using var stream = File.OpenRead(mbox);
+            var parser = new MimeParser(stream, MimeFormat.Mbox);
+            var subjects = new System.Collections.Generic.List<string>();
+            while (!parser.IsEndOfStream)
+                subjects.Add(parser.ParseMessage().Subject);
+            return subjects.ToArray();
+        }
+
+        [Fact]
+        public void MboxAndThunderbirdWriteOneMailboxEachThatReadsBack()
+        {
+            string profile = null;
+            using var app = new App(home => Directory.CreateDirectory(profile = Path.Combine(home, "Library/Thunderbird/Profiles/p1.default")));
+            ToOptions(app, Mail(app.Home));
+            Export(app, "set exportType MBOX");
+            string output = Output(app.Desktop);
+            string inbox = Path.Combine(output, "mail", "Inbox.mbox");
+            Assert.Equal(new[] { "Message 0", "Grüße aus Köln", "Message 2" }, Subjects(inbox));
+            Assert.Contains("\n>>From the quoted line.", File.ReadAllText(inbox));
+            Assert.Equal(new[] { "Message 3" }, Subjects(Path.Combine(output, "mail", "sub", "Archive.mbox")));
+
+            app.Send("click Back");
+            Export(app, "set exportType Thunderbird");
+            string local = Output(Path.Combine(profile, "Mail", "Local Folders"));
+            string sbd = Path.Combine(local, "MBOXWizard_" + Path.GetFileName(local) + ".sbd", "mail.sbd");
+            Assert.Equal(3, Subjects(Path.Combine(sbd, "Inbox.mbox")).Length);
+            Assert.Equal(new[] { "Message 3" }, Subjects(Path.Combine(sbd, "sub.sbd", "Archive.mbox")));
+        }
+
+        [Fact]
+        public void CsvHasTheHeaderAndARowPerMessageWithItsAttachments()
+        {
+            using var app = new App();
+            ToOptions(app, Mail(app.Home));
+            Export(app, "set exportType CSV");
+            string output = Output(app.Desktop);
+            string csv = File.ReadAllText(Path.Combine(output, "mail", "Inbox.csv"));
+            string attachments = Path.Combine(output, "mail", "Attachments");
+            Assert.StartsWith("\uFEFF\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"\r\n\"", csv);
+            Assert.Contains(",\"Grüße aus Köln\",\"Body of message 1.\n>From the quoted line.\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"\",\r\n", csv);
+            Assert.EndsWith(",\"Message 2\",\"Body of message 2.\n>From the quoted line.\",\"alice@example.com\",\"Bob Receiver\",\"Carol\",\"notes.txt; \",\"" + attachments + "\",", csv);
+            Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(attachments, "notes.txt")));
+        }
+
+        [Fact]
+        public void DemoExportsTwentyFivePerMailboxAndTheTableShowsEachTotal()
+        {
+            using var app = new App();
+            string mail = Path.Combine(app.Home, "mail");
+            Data.Mailbox(mail, "big.mbox", 30);
+            Data.Mailbox(mail, "small.mbox", 3);
+            ToOptions(app, mail);
+            Export(app, "set exportType EMLx");
+            string output = Output(app.Desktop);
+            Assert.Equal(25, Directory.GetFiles(Path.Combine(output, "mail", "big"), "*.emlx").Length);
+            string shown = app.Show();
+            Assert.Contains("table ExportTable - 2 row(s): MBOX File | Total Items | Exported | Status\n", shown);
+            Assert.Contains("  " + Path.Combine(mail, "big.mbox") + " | 30 | 25 | Completed\n", shown);
+            Assert.Contains("  " + Path.Combine(mail, "small.mbox") + " | 3 | 3 | Completed\n", shown);
+            Assert.Contains("progress exportProgress 2 of 2", shown);
+            Assert.Contains("label totalFiles \"Total file(s) exported : 2\"", shown);
+        }
+
+        static int Exported(string shown) => int.Parse(Regex.Match(shown, @"Total file\(s\) exported : (\d+)").Groups[1].Value);
+
+        [Fact]
+        public void StopAsksFirstAndAbortsOnOk()
+        {
+            using var app = new App();
+            string many = Path.Combine(app.Home, "many");
+            for (int i = 0; i < 500; i++)
+                Data.Mailbox(many, "box" + i + ".mbox", 25);
+            ToOptions(app, many);
+            app.Send("set exportType MSG", "click Next", "click Stop");
+            Assert.Contains("Are you sure to want to stop the conversion?", app.Alert("Aborted", "Cancel"));
+            int atCancel = Exported(app.ShowUntil("Total file(s) exported"));
+            var until = DateTime.Now.AddSeconds(30);
+            while (Exported(app.Show()) == atCancel && DateTime.Now < until)
+                Thread.Sleep(50);
+
+            app.Send("click Stop");
+            app.Alert("Aborted", "Ok");
+            app.Alert("Aborted");
+            Assert.InRange(Exported(app.Show()), atCancel + 1, 499);
+            Assert.Contains("button Back \"Back\"", app.Show());
+        }
+    }
+}
