@@ -908,9 +908,10 @@ namespace CalnoTro
 							loadOptions.Encoding = System.Text.Encoding.UTF8;
 
 							Aspose.Words.Document doc = new Aspose.Words.Document(writer, loadOptions);
-							// The intermediate HTML file is not deleted in this method, so it
-							// stays next to the .txt output.
 							doc.Save(filename, Aspose.Words.SaveFormat.Text);
+
+							if (File.Exists(savepath1))
+								File.Delete(savepath1);
 							if (variables.stopExport)
 							{
 								variables.exportStatus = "Aborted";
@@ -1169,6 +1170,9 @@ namespace CalnoTro
 							loadOptions.Encoding = System.Text.Encoding.UTF8;
 							Aspose.Words.Document doc = new Aspose.Words.Document(writer, loadOptions);
 							doc.Save(filename, Aspose.Words.SaveFormat.Doc);
+
+							if (File.Exists(savepath1))
+								File.Delete(savepath1);
 
 							if (variables.stopExport)
 							{

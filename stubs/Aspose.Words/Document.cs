@@ -37,8 +37,12 @@ namespace Aspose.Words
             html.Load(stream, loadOptions.Encoding ?? Encoding.UTF8);
             var text = new StringBuilder();
             Collect(html.DocumentNode, text);
-            lines.AddRange(text.ToString().Split('\n').Select(l => l.Trim()));
-            while (lines.Count > 0 && lines[^1].Length == 0)
+            foreach (var line in text.ToString().Split('\n').Select(l => l.Trim()))
+            {
+                if (line.Length > 0 || (lines.Count > 0 && lines[^1].Length > 0))
+                    lines.Add(line);
+            }
+            if (lines.Count > 0 && lines[^1].Length == 0)
                 lines.RemoveAt(lines.Count - 1);
         }
 

@@ -1,8 +1,8 @@
 // Replacement for iText 7 over PdfSharpCore: only the members that Export.savetoPDF calls. A
 // PdfDocument made from a reader and a writer copies the read PDF to the writer's path on Close,
 // with the files added by AddFileAttachment embedded in it (the catalog's EmbeddedFiles name tree).
+// PdfSharpCore writes PDF 1.4 at the most, so the version asked of WriterProperties is not applied.
 using System.Collections.Generic;
-using System.Linq;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Pdf.IO;
 
@@ -18,22 +18,12 @@ namespace iText.Kernel.Pdf
 
     public class PdfVersion
     {
-        public static readonly PdfVersion PDF_2_0 = new PdfVersion(20);
-
-        PdfVersion(int number) { Number = number; }
-
-        internal int Number { get; }
+        public static readonly PdfVersion PDF_2_0 = new PdfVersion();
     }
 
     public class WriterProperties
     {
-        internal PdfVersion Version { get; private set; }
-
-        public WriterProperties SetPdfVersion(PdfVersion version)
-        {
-            Version = version;
-            return this;
-        }
+        public WriterProperties SetPdfVersion(PdfVersion version) => this;
     }
 
     public class PdfReader
@@ -49,12 +39,9 @@ namespace iText.Kernel.Pdf
         public PdfWriter(string filename, WriterProperties properties)
         {
             Path = filename;
-            Properties = properties;
         }
 
         internal string Path { get; }
-
-        internal WriterProperties Properties { get; }
     }
 
     public class PdfDocument
@@ -74,8 +61,6 @@ namespace iText.Kernel.Pdf
         public void Close()
         {
             var pdf = PdfSharpCore.Pdf.IO.PdfReader.Open(reader.Path, PdfDocumentOpenMode.Modify);
-            if (writer.Properties?.Version != null)
-                pdf.Version = writer.Properties.Version.Number;
             var names = new PdfArray(pdf);
             foreach (var (key, spec) in attachments)
             {
