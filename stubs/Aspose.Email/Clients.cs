@@ -30,7 +30,7 @@ namespace Aspose.Email.Clients.Imap
 
     /// <summary>Connects and logs in on first use. Failures carry the server's reply in their
     /// message, and a timeout's message starts with the word TimeoutException.</summary>
-    public class ImapClient : IDisposable
+    public class ImapClient
     {
         readonly string host;
         readonly int port;
@@ -123,8 +123,6 @@ namespace Aspose.Email.Clients.Imap
 
         public string AppendMessage(string folderName, MailMessage message) =>
             Call(imap => imap.GetFolder(folderName).Append(message.Mime)?.ToString());
-
-        public void Dispose() => client?.Dispose();
     }
 
     public class ImapException : Exception
@@ -154,7 +152,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
 {
     using Aspose.Email.Clients.Exchange;
 
-    public interface IEWSClient : IDisposable
+    public interface IEWSClient
     {
         ExchangeMailboxInfo GetMailboxInfo();
 

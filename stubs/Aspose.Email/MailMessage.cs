@@ -12,7 +12,7 @@ using MimeKit;
 namespace Aspose.Email
 {
     /// <summary>A mail message, kept as a MimeKit message.</summary>
-    public class MailMessage : IDisposable
+    public class MailMessage
     {
         internal readonly MimeMessage Mime;
 
@@ -20,7 +20,7 @@ namespace Aspose.Email
 
         public Encoding BodyEncoding { get; set; }
 
-        public string Subject { get => Mime.Subject ?? ""; set => Mime.Subject = value; }
+        public string Subject => Mime.Subject ?? "";
 
         public DateTime Date => Mime.Date.LocalDateTime;
 
@@ -33,8 +33,6 @@ namespace Aspose.Email
         public MailAddressCollection Bcc => new MailAddressCollection(Mime.Bcc);
 
         public void Save(string fileName, SaveOptions options) => options.Save(this, fileName);
-
-        public void Dispose() { }
 
         /// <summary>The message as an HTML page: the header block (From, Sent, To, Cc, Subject), then the body.</summary>
         internal string ToHtmlPage(bool writeHeader)
@@ -71,10 +69,6 @@ namespace Aspose.Email
         readonly MailboxAddress address;
 
         internal MailAddress(MailboxAddress address) { this.address = address; }
-
-        public string Address => address.Address;
-
-        public string DisplayName => address.Name ?? "";
 
         public override string ToString() => address.ToString();
     }

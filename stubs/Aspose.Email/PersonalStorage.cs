@@ -13,7 +13,7 @@ namespace Aspose.Email.Storage.Pst
 {
     public enum FileFormatVersion { Ansi, Unicode }
 
-    public class PersonalStorage : IDisposable
+    public class PersonalStorage
     {
         internal class FolderData
         {
@@ -44,8 +44,6 @@ namespace Aspose.Email.Storage.Pst
         public FolderInfo RootFolder => new FolderInfo(this, root);
 
         internal void Write() => File.WriteAllText(path, JsonSerializer.Serialize(root));
-
-        public void Dispose() { }
     }
 
     public class FolderInfo

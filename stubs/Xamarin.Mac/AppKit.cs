@@ -13,7 +13,7 @@ namespace AppKit
 
     public enum NSWindowButton : ulong { CloseButton, MiniaturizeButton, ZoomButton }
 
-    public enum NSImageName { Caution, Info }
+    public enum NSImageName { Caution }
 
     public class NSImage : NSObject
     {
@@ -156,8 +156,6 @@ namespace AppKit
 
         public double DoubleValue { get; set; }
 
-        public double MinValue { get; set; }
-
         public double MaxValue { get; set; } = 100;
 
         public void StartAnimation(NSObject sender) => Animating = true;
@@ -172,8 +170,6 @@ namespace AppKit
 
     public class NSTabViewItem : NSObject
     {
-        public string Label { get; set; }
-
         public string Identifier { get; set; }
 
         public NSView View { get; set; }
@@ -214,8 +210,6 @@ namespace AppKit
         public NSTableViewDelegate Delegate { get; set; }
 
         public NSIndexSet SelectedRows { get; internal set; } = new NSIndexSet();
-
-        public NSTableColumn[] TableColumns() => Columns.ToArray();
 
         public virtual void ReloadData() { }
     }
@@ -261,8 +255,6 @@ namespace AppKit
 
         public NSView ContentView { get; internal set; }
 
-        public NSViewController ContentViewController { get; internal set; }
-
         public NSButton StandardWindowButton(NSWindowButton button) => new NSButton();
     }
 
@@ -276,8 +268,6 @@ namespace AppKit
 
         public virtual NSObject RepresentedObject { get; set; }
 
-        public NSViewController PresentingViewController { get; internal set; }
-
         public virtual void ViewDidLoad() { }
 
         public virtual void ViewWillAppear() { }
@@ -285,8 +275,6 @@ namespace AppKit
         public virtual void ViewWillDisappear() { }
 
         public virtual void PrepareForSegue(NSStoryboardSegue segue, NSObject sender) { }
-
-        public void PresentViewControllerAsSheet(NSViewController controller) => Host.PresentSheet(this, controller);
 
         public void DismissViewController(NSViewController controller) => Host.DismissSheet(controller);
     }
@@ -351,7 +339,7 @@ namespace AppKit
             Host.Print("  Buttons: " + string.Join(" | ", titles) + "  (type a title; empty line: " + titles[0] + ")");
             while (true)
             {
-                string answer = Host.ReadModalLine();
+                string answer = Host.NextLine();
                 if (string.IsNullOrWhiteSpace(answer))
                     return 1000;
                 int index = titles.FindIndex(t => string.Equals(t, answer.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -381,7 +369,7 @@ namespace AppKit
         {
             string what = CanChooseDirectories && !CanChooseFiles ? "folder" : "file";
             Host.Print("Open panel: choose " + (AllowsMultipleSelection ? what + "s (paths separated by ';')" : "a " + what) + "; empty line cancels");
-            string answer = Host.ReadModalLine();
+            string answer = Host.NextLine();
             Urls = (answer ?? "").Split(';').Select(p => p.Trim()).Where(p => p.Length > 0).Select(NSUrl.FromFilename).ToArray();
             return Urls.Length == 0 ? 0 : 1;
         }

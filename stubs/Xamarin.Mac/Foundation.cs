@@ -30,16 +30,12 @@ namespace Foundation
     {
         public NSObject() { }
 
-        public NSObject(IntPtr handle) { Handle = handle; }
-
-        public IntPtr Handle { get; }
+        public NSObject(IntPtr handle) { }
 
         public virtual void AwakeFromNib() { }
 
         /// <summary>Posts the action to the main loop, as AppKit does.</summary>
         public void BeginInvokeOnMainThread(Action action) => AppKit.Host.Post(action);
-
-        public void InvokeOnMainThread(Action action) => AppKit.Host.Send(action);
 
         public void Dispose() { }
     }

@@ -29,8 +29,6 @@ namespace AppKit
         {
             public override void Post(SendOrPostCallback d, object state) => Host.Post(() => d(state));
 
-            public override void Send(SendOrPostCallback d, object state) => Host.Send(() => d(state));
-
             public override SynchronizationContext CreateCopy() => this;
         }
 
@@ -41,18 +39,6 @@ namespace AppKit
         }
 
         internal static void Post(Action action) => queue.Add(action);
-
-        internal static void Send(Action action)
-        {
-            if (Thread.CurrentThread == mainThread)
-            {
-                action();
-                return;
-            }
-            using var done = new ManualResetEventSlim();
-            Post(() => { try { action(); } finally { done.Set(); } });
-            done.Wait();
-        }
 
         internal static void Print(string line) => Console.WriteLine(line);
 
@@ -82,32 +68,23 @@ namespace AppKit
             window = new NSWindow { Title = (string)windowController.Element("window")?.Attribute("title") ?? "" };
             var content = windowController.Element("connections").Elements("segue").First(s => (string)s.Attribute("relationship") == "window.shadowedContentViewController");
             var controller = Instantiate(elements[(string)content.Attribute("destination")]);
-            window.ContentViewController = controller;
             window.ContentView = controller.View;
             Safely(controller.ViewWillAppear);
             Safely(() => appDelegate.DidFinishLaunching(new NSNotification()));
             PrintWindow();
 
-            while (!ended)
-            {
-                object item = queue.Take();
-                if (item is Action action)
-                    Safely(action);
-                else if (item == endOfInput)
-                    ended = true;
-                else if (((string)item).Trim() == "quit")
-                    break;
-                else
-                    Safely(() => Execute(((string)item).Trim()));
-            }
+            string line;
+            while ((line = NextLine()?.Trim()) != null && line != "quit")
+                Safely(() => Execute(line));
             Safely(controller.ViewWillDisappear);
             Safely(() => appDelegate.WillTerminate(new NSNotification()));
             Console.Out.Flush();
             Environment.Exit(0);
         }
 
-        /// <summary>The answer of a modal run: the next input line, running posted callbacks meanwhile.</summary>
-        internal static string ReadModalLine()
+        /// <summary>The next input line (a command, or a modal run's answer), running posted
+        /// callbacks meanwhile; null at the end of input.</summary>
+        internal static string NextLine()
         {
             while (!ended)
             {
@@ -221,7 +198,7 @@ namespace AppKit
                     break;
                 case "tabViewItem":
                     var tabs = (NSTabView)parent;
-                    var tab = new NSTabViewItem { Label = (string)xml.Attribute("label"), Identifier = (string)xml.Attribute("identifier") };
+                    var tab = new NSTabViewItem { Identifier = (string)xml.Attribute("identifier") };
                     objects[(string)xml.Attribute("id")] = tab;
                     tabs.Items.Add(tab);
                     tab.View = (NSView)Build(xml.Element("view"), null, objects, controls);
@@ -260,12 +237,6 @@ namespace AppKit
         {
             var controller = Instantiate(elements[destination]);
             source.PrepareForSegue(new NSStoryboardSegue(identifier, source, controller), sender);
-            PresentSheet(source, controller);
-        }
-
-        internal static void PresentSheet(NSViewController presenting, NSViewController controller)
-        {
-            controller.PresentingViewController = presenting;
             sheets.Add(controller);
             controller.ViewWillAppear();
             PrintWindow();

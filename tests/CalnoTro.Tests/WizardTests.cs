@@ -193,5 +193,16 @@ namespace CalnoTro.Tests
             Assert.Contains("BrimeRel MBOX Converter - Demo Version", shown);
             Assert.Contains("button ActLic \"Activate\"", shown);
         }
+
+        [Fact]
+        public void BuyHelpAndSupportOpenTheirPages()
+        {
+            using var app = new App();
+            app.Send("click Buy Now", "click Help", "click Support");
+            // Process.Start can't open a web page on Linux: the host prints each attempt's exception.
+            app.WaitFor("'https://www.brimerel.example/mbox/'");
+            app.WaitFor("'https://www.brimerel.example/mbox/'");
+            app.WaitFor("'https://www.brimerel.example/support.html'");
+        }
     }
 }
