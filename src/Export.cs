@@ -912,6 +912,7 @@ namespace CalnoTro
 
 							if (File.Exists(savepath1))
 								File.Delete(savepath1);
+
 							if (variables.stopExport)
 							{
 								variables.exportStatus = "Aborted";

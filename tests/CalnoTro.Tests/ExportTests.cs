@@ -145,17 +145,23 @@ namespace CalnoTro.Tests
         public void DemoExportsTwentyFivePerMailboxAndTheTableShowsEachTotal()
         {
             using var app = new App();
-            string mail = Path.Combine(app.Home, "mail");
-            Data.Mailbox(mail, "big.mbox", 30);
-            Data.Mailbox(mail, "small.mbox", 3);
-            ToOptions(app, mail);
-            Export(app, "set exportType EMLx");
-            string output = Output(app.Desktop);
-            Assert.Equal(25, Directory.GetFiles(Path.Combine(output, "mail", "big"), "*.emlx").Length);
+            // Counting the large mailbox outlasts exporting its first 25 messages.
+            string big = Data.Mailbox(app.Home, "big.mbox", 150000);
+            string small = Data.Mailbox(app.Home, "small.mbox", 3);
+            WizardTests.AddFiles(app, big, small);
+            WizardTests.ToTree(app);
+            app.Send("click Next");
+            app.ShowUntil("tab: optionsTab");
+            app.Send("set exportType EMLx", "click Next");
+            app.WaitFor("Alert: Conversion Completed");
+            // The table is refreshed until the completion alert is answered.
+            Thread.Sleep(2000);
+            app.Send("");
+            Assert.Equal(25, Directory.GetFiles(Path.Combine(Output(app.Desktop), "big"), "*.emlx").Length);
             string shown = app.Show();
+            Assert.Contains("  " + big + " | 150000 | 25 | Completed\n", shown);
             Assert.Contains("table ExportTable - 2 row(s): MBOX File | Total Items | Exported | Status\n", shown);
-            Assert.Contains("  " + Path.Combine(mail, "big.mbox") + " | 30 | 25 | Completed\n", shown);
-            Assert.Contains("  " + Path.Combine(mail, "small.mbox") + " | 3 | 3 | Completed\n", shown);
+            Assert.Contains("  " + small + " | 3 | 3 | Completed\n", shown);
             Assert.Contains("progress exportProgress 2 of 2", shown);
             Assert.Contains("label totalFiles \"Total file(s) exported : 2\"", shown);
         }
