@@ -148,10 +148,7 @@ namespace CalnoTro.Tests
             // Counting the large mailbox outlasts exporting its first 25 messages.
             string big = Data.Mailbox(app.Home, "big.mbox", 150000);
             string small = Data.Mailbox(app.Home, "small.mbox", 3);
-            WizardTests.AddFiles(app, big, small);
-            WizardTests.ToTree(app);
-            app.Send("click Next");
-            app.ShowUntil("tab: optionsTab");
+            WizardTests.ToOptions(app, big, small);
             app.Send("set exportType EMLx", "click Next");
             app.WaitFor("Alert: Conversion Completed");
             // The table is refreshed until the completion alert is answered.
