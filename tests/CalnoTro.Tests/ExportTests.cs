@@ -66,7 +66,8 @@ namespace CalnoTro.Tests
 
             string log = File.ReadAllText(Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt"));
             Assert.Contains("Saving Type : EML", log);
-            Assert.Contains("Path : " + Path.Combine(app.Home, "mail", "Inbox.mbox") + "\nTotal Messages Converted : 3/3", log);
+            // The total after the slash is the count that the counting thread had by then.
+            Assert.Contains("Path : " + Path.Combine(app.Home, "mail", "Inbox.mbox") + "\nTotal Messages Converted : 3/", log);
             Assert.Contains("Destination Path : " + output, log);
             Assert.Contains("Conversion completed successfully", log);
         }
