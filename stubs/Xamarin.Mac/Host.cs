@@ -19,7 +19,6 @@ namespace AppKit
         static readonly BlockingCollection<object> queue = new BlockingCollection<object>();
         static readonly object endOfInput = new object();
         static readonly List<NSViewController> sheets = new List<NSViewController>();
-        static Thread mainThread;
         static bool ended;
         static Dictionary<string, XElement> elements;
         static NSWindow window;
@@ -34,7 +33,6 @@ namespace AppKit
 
         internal static void Init()
         {
-            mainThread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
         }
 
@@ -44,7 +42,7 @@ namespace AppKit
 
         internal static void Run(string[] args)
         {
-            if (mainThread == null)
+            if (!(SynchronizationContext.Current is MainLoopContext))
                 Init();
             new Thread(() =>
             {
