@@ -4,9 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
 using MimeKit;
+using MimeKit.Text;
 
 namespace Aspose.Email.Mapi
 {
@@ -23,7 +24,7 @@ namespace Aspose.Email.Mapi
         {
             Mime = mime;
             Attachments = new MapiAttachmentCollection();
-            Attachments.AddRange(mime.Attachments.OfType<MimePart>().Select(p => new MapiAttachment(p)));
+            Attachments.AddRange(mime.Attachments.Where(a => a is MimePart || a is MessagePart).Select(a => new MapiAttachment(a)));
         }
 
         public static MapiMessage FromMailMessage(MailMessage message) => new MapiMessage(message.Mime);
@@ -33,8 +34,7 @@ namespace Aspose.Email.Mapi
         public string Subject => Mime.Subject ?? "";
 
         /// <summary>The text body, or the HTML body's text when there is no text part.</summary>
-        public string Body => Mime.TextBody
-            ?? WebUtility.HtmlDecode(Regex.Replace(Mime.HtmlBody ?? "", "<[^>]*>", ""));
+        public string Body => Mime.TextBody ?? HtmlText(Mime.HtmlBody ?? "");
 
         public string SenderEmailAddress => Mime.From.Mailboxes.FirstOrDefault()?.Address;
 
@@ -48,6 +48,30 @@ namespace Aspose.Email.Mapi
 
         public MapiAttachmentCollection Attachments { get; }
 
+        static readonly HashSet<HtmlTagId> blocks = new HashSet<HtmlTagId> { HtmlTagId.P, HtmlTagId.Div, HtmlTagId.TR, HtmlTagId.LI, HtmlTagId.HR, HtmlTagId.Table,
+            HtmlTagId.H1, HtmlTagId.H2, HtmlTagId.H3, HtmlTagId.H4, HtmlTagId.H5, HtmlTagId.H6, HtmlTagId.Pre, HtmlTagId.BlockQuote };
+
+        /// <summary>The text of the elements but the title, style and script, a line per block.</summary>
+        static string HtmlText(string html)
+        {
+            var text = new StringBuilder();
+            var tokenizer = new HtmlTokenizer(new StringReader(html));
+            var skipped = HtmlTagId.Unknown;
+            while (tokenizer.ReadNextToken(out var token))
+            {
+                if (token is HtmlTagToken tag)
+                {
+                    if (tag.Id == HtmlTagId.Title || tag.Id == HtmlTagId.Style || tag.Id == HtmlTagId.Script)
+                        skipped = tag.IsEndTag ? HtmlTagId.Unknown : tag.Id;
+                    else if (tag.Id == HtmlTagId.Br || (tag.IsEndTag && blocks.Contains(tag.Id)))
+                        text.Append('\n');
+                }
+                else if (token is HtmlDataToken data && skipped == HtmlTagId.Unknown)
+                    text.Append(Regex.Replace(data.Data, @"\s+", " "));
+            }
+            return string.Join("\n", text.ToString().Split('\n').Select(line => line.Trim()));
+        }
+
         static string Display(InternetAddressList list) =>
             string.Join("; ", list.Mailboxes.Select(m => string.IsNullOrEmpty(m.Name) ? m.Address : m.Name));
     }
@@ -58,21 +82,25 @@ namespace Aspose.Email.Mapi
 
     public class MapiAttachment
     {
-        readonly MimePart part;
+        readonly MimeEntity entity;
 
-        internal MapiAttachment(MimePart part) { this.part = part; }
+        internal MapiAttachment(MimeEntity entity) { this.entity = entity; }
 
-        public string LongFileName => part.FileName;
+        /// <summary>A part's file name; an attached message's, else its subject.</summary>
+        public string LongFileName => entity is MimePart part ? part.FileName : entity.ContentDisposition?.FileName ?? ((MessagePart)entity).Message.Subject;
 
-        public string DisplayName => part.FileName ?? part.ContentType.Name;
+        public string DisplayName => LongFileName ?? entity.ContentType.Name;
 
-        public string FileName => part.FileName;
+        public string FileName => LongFileName;
 
-        /// <summary>Writes the attachment's decoded content.</summary>
+        /// <summary>Writes a part's decoded content, or the attached message.</summary>
         public void Save(string fileName)
         {
             using var file = File.Create(fileName);
-            part.Content.DecodeTo(file);
+            if (entity is MimePart part)
+                part.Content.DecodeTo(file);
+            else
+                ((MessagePart)entity).Message.WriteTo(file);
         }
     }
 }

@@ -1,11 +1,9 @@
-// Replacement for Aspose.Email's mbox storage over MimeKit's mbox parser: only the members that the
+// Replacement for Aspose.Email's mbox storage over MimeKit: only the members that the
 // program calls.
 using System;
 using System.IO;
 using System.Text;
 using MimeKit;
-using MimeKit.IO;
-using MimeKit.IO.Filters;
 
 namespace Aspose.Email.Storage.Mbox
 {
@@ -23,7 +21,8 @@ namespace Aspose.Email.Storage.Mbox
     {
         readonly Stream stream;
         readonly bool leaveOpen;
-        readonly MimeParser parser;
+        readonly BufferedStream input;
+        bool started;
 
         public MboxrdStorageReader(string filePath, bool leaveOpen) : this(File.OpenRead(filePath), false) { }
 
@@ -31,12 +30,53 @@ namespace Aspose.Email.Storage.Mbox
         {
             this.stream = stream;
             this.leaveOpen = leaveOpen;
-            var unquoted = new FilteredStream(stream);
-            unquoted.Add(new UnquoteFilter());
-            parser = new MimeParser(unquoted, MimeFormat.Mbox);
+            input = new BufferedStream(stream, 65536);
         }
 
-        public override MailMessage ReadNextMessage() => parser.IsEndOfStream ? null : new MailMessage(parser.ParseMessage());
+        /// <summary>Reads up to the next "From " line, takes one '>' off the lines that start with
+        /// '>'s and then "From ", as mboxrd quotes them, and loads the message.</summary>
+        public override MailMessage ReadNextMessage()
+        {
+            byte[] line;
+            while (!started && (line = ReadLine()) != null)
+                started = IsFromLine(line, 0);
+            if (!started)
+                return null;
+            var message = new MemoryStream();
+            started = false;
+            while ((line = ReadLine()) != null && !(started = IsFromLine(line, 0)))
+            {
+                int quotes = 0;
+                while (quotes < line.Length && line[quotes] == (byte)'>')
+                    quotes++;
+                int skip = quotes > 0 && IsFromLine(line, quotes) ? 1 : 0;
+                message.Write(line, skip, line.Length - skip);
+            }
+            // The blank line before the next "From " line separates the messages.
+            byte[] bytes = message.ToArray();
+            int length = bytes.Length;
+            if (length >= 2 && bytes[length - 1] == (byte)'\n' && bytes[length - 2] == (byte)'\n')
+                length--;
+            else if (length >= 4 && bytes.AsSpan(length - 4).SequenceEqual("\r\n\r\n"u8))
+                length -= 2;
+            return new MailMessage(MimeMessage.Load(new MemoryStream(bytes, 0, length)));
+        }
+
+        static bool IsFromLine(byte[] line, int offset) => line.AsSpan(offset).StartsWith("From "u8);
+
+        /// <summary>The next line with its line end, or null at the end of the stream.</summary>
+        byte[] ReadLine()
+        {
+            var line = new MemoryStream();
+            int b;
+            while ((b = input.ReadByte()) != -1)
+            {
+                line.WriteByte((byte)b);
+                if (b == '\n')
+                    break;
+            }
+            return line.Length == 0 ? null : line.ToArray();
+        }
 
         /// <summary>Counts the "From " lines that start the messages, from the stream's start.</summary>
         public override int GetTotalItemsCount()
@@ -57,50 +97,6 @@ namespace Aspose.Email.Storage.Mbox
         {
             if (!leaveOpen)
                 stream.Dispose();
-        }
-    }
-
-    /// <summary>Takes one '>' off the lines that start with '>'s and then "From ", as mboxrd quotes them.</summary>
-    sealed class UnquoteFilter : MimeFilterBase
-    {
-        static readonly byte[] from = Encoding.ASCII.GetBytes("From ");
-        bool lineStart = true;
-
-        protected override byte[] Filter(byte[] input, int startIndex, int length, out int outputIndex, out int outputLength, bool flush)
-        {
-            EnsureOutputSize(length, false);
-            int end = startIndex + length, count = 0;
-            for (int i = startIndex; i < end; i++)
-            {
-                if (lineStart && input[i] == (byte)'>')
-                {
-                    int j = i;
-                    while (j < end && input[j] == (byte)'>')
-                        j++;
-                    int k = 0;
-                    while (k < from.Length && j + k < end && input[j + k] == from[k])
-                        k++;
-                    if (k < from.Length && j + k == end && !flush)
-                    {
-                        // The line may still turn out to be quoted: wait for more input.
-                        SaveRemainingInput(input, i, end - i);
-                        break;
-                    }
-                    if (k == from.Length)
-                        i++;
-                }
-                OutputBuffer[count++] = input[i];
-                lineStart = input[i] == (byte)'\n';
-            }
-            outputIndex = 0;
-            outputLength = count;
-            return OutputBuffer;
-        }
-
-        public override void Reset()
-        {
-            lineStart = true;
-            base.Reset();
         }
     }
 

@@ -42,10 +42,12 @@ namespace CalnoTro.Tests
             string text = Run("pdftotext", pdf, "-");
             Assert.Contains("From: \"Alice Sender\" <alice@example.com>\nSent: ", text);
             Assert.Contains("Cc: \"Carol\" <carol@example.com>\nSubject: Message 2\n", text);
-            Assert.Contains("Body of message 2.\n>From the quoted line.", text);
+            Assert.Contains("Body of message 2.\nFrom here a line.\n>From the quoted line.", text);
             Assert.Contains("1: notes.txt", Run("pdfdetach", "-list", pdf));
             Assert.Equal("Content of notes.txt", Run("pdfdetach", "-save", "1", "-o", "/dev/stdout", pdf));
             Assert.Contains("Subject: Grüße aus Köln", Run("pdftotext", Path.Combine(inbox, Name(1, "Grüße aus Köln", "pdf")), "-"));
+            string archive = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(inbox), "sub", "Archive")).Single();
+            Assert.Contains(": forwarded.eml\n", Run("pdfdetach", "-list", archive));
         }
 
         [Fact]
@@ -69,7 +71,7 @@ namespace CalnoTro.Tests
             string doc = File.ReadAllText(Path.Combine(inbox, Name(1, "Grüße aus Köln", "doc")));
             Assert.StartsWith("{\\rtf1", doc);
             Assert.Contains("From: \"Alice Sender\" <alice@example.com>\\par\n", doc);
-            Assert.Contains("Subject: Gr\\u252?\\u223?e aus K\\u246?ln\\par\n\\par\nBody of message 1.\\par\n>From the quoted line.\\par\n}", doc);
+            Assert.Contains("Subject: Gr\\u252?\\u223?e aus K\\u246?ln\\par\n\\par\nBody of message 1.\\par\nFrom here a line.\\par\n>From the quoted line.\\par\n}", doc);
         }
 
         [Fact]
@@ -81,7 +83,7 @@ namespace CalnoTro.Tests
             string[] lines = File.ReadAllLines(Path.Combine(inbox, Name(2, "Message 2", "txt")));
             Assert.Equal("From: \"Alice Sender\" <alice@example.com>", lines[0]);
             Assert.StartsWith("Sent: ", lines[1]);
-            Assert.Equal(new[] { "To: \"Bob Receiver\" <bob@example.com>", "Cc: \"Carol\" <carol@example.com>", "Subject: Message 2", "", "Body of message 2.", ">From the quoted line." }, lines.Skip(2));
+            Assert.Equal(new[] { "To: \"Bob Receiver\" <bob@example.com>", "Cc: \"Carol\" <carol@example.com>", "Subject: Message 2", "", "Body of message 2.", "From here a line.", ">From the quoted line." }, lines.Skip(2));
             Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(inbox, "Attachments", "notes.txt")));
         }
     }

@@ -12,12 +12,12 @@ namespace CalnoTro.Tests
     public class ExportTests
     {
         /// <summary>mail/Inbox.mbox: a plain message, one with a non-ASCII subject, one with an
-        /// attachment; mail/sub/Archive.mbox: one with an attachment.</summary>
+        /// attachment; mail/sub/Archive.mbox: an HTML-only one with an attachment and an attached message.</summary>
         internal static string Mail(string home)
         {
             string mail = Path.Combine(home, "mail");
             Data.Mailbox(mail, "Inbox.mbox", Data.Message(0), Data.Message(1, "Grüße aus Köln"), Data.Message(2, attachment: "notes.txt", cc: "Carol <carol@example.com>"));
-            Data.Mailbox(Path.Combine(mail, "sub"), "Archive.mbox", Data.Message(3, attachment: "report.txt"));
+            Data.Mailbox(Path.Combine(mail, "sub"), "Archive.mbox", Data.Message(3, attachment: "report.txt", html: "<style>p{color:red}</style><p>Hi</p><p>There</p>", attachedMessage: Data.Message(4, "Forwarded")));
             return mail;
         }
 
@@ -39,6 +39,8 @@ namespace CalnoTro.Tests
             // The progress timer refreshes the table every 100 ms while the alert is open.
             Thread.Sleep(300);
             app.Send("");
+            // The handler goes on after the alert: the window is shown once it has finished.
+            app.Show();
             return seen;
         }
 
@@ -61,7 +63,7 @@ namespace CalnoTro.Tests
                 "alice@example.com-Message 2-" + Date(2, "yyyy-MM-dd") + "[2].eml" }, Directory.GetFiles(inbox).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
             string eml = File.ReadAllText(Path.Combine(inbox, "alice@example.com-Message 0-" + Date(0, "yyyy-MM-dd") + "[0].eml"));
             Assert.Contains("Subject: Message 0", eml);
-            Assert.Contains("\n>From the quoted line.", eml);
+            Assert.Contains("\nFrom here a line.\n>From the quoted line.\n", eml);
             Assert.Single(Directory.GetFiles(Path.Combine(output, "mail", "sub", "Archive"), "*.eml"));
 
             string log = File.ReadAllText(Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt"));
@@ -82,9 +84,10 @@ namespace CalnoTro.Tests
             string inbox = Path.Combine(output, "mail", "Inbox");
             string html = File.ReadAllText(Path.Combine(inbox, "Message 2-" + Date(2, "dd-MM-yyyy") + "[2].html"));
             Assert.Matches("<b>From:</b> &quot;Alice Sender&quot; &lt;alice@example.com&gt;<br>\n<b>Sent:</b> .*<br>\n<b>To:</b> &quot;Bob Receiver&quot; &lt;bob@example.com&gt;<br>\n"
-                + "<b>Cc:</b> &quot;Carol&quot; &lt;carol@example.com&gt;<br>\n<b>Subject:</b> Message 2<br>\n<hr>\nBody of message 2.<br>\n&gt;From the quoted line.", html);
+                + "<b>Cc:</b> &quot;Carol&quot; &lt;carol@example.com&gt;<br>\n<b>Subject:</b> Message 2<br>\n<hr>\nBody of message 2.<br>\nFrom here a line.<br>\n&gt;From the quoted line.", html);
             Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(inbox, "Attachments", "notes.txt")));
             Assert.True(File.Exists(Path.Combine(output, "mail", "sub", "Archive", "Attachments", "report.txt")));
+            Assert.Equal("Forwarded", MimeMessage.Load(Path.Combine(output, "mail", "sub", "Archive", "Attachments", "forwarded.eml")).Subject);
 
             app.Send("click Back");
             Export(app, "set exportType MHT");
@@ -116,7 +119,7 @@ namespace CalnoTro.Tests
             string output = Output(app.Desktop);
             string inbox = Path.Combine(output, "mail", "Inbox.mbox");
             Assert.Equal(new[] { "Message 0", "Grüße aus Köln", "Message 2" }, Subjects(inbox));
-            Assert.Contains("\n>>From the quoted line.", File.ReadAllText(inbox));
+            Assert.Contains("\n>From here a line.\n>>From the quoted line.\n", File.ReadAllText(inbox));
             Assert.Equal(new[] { "Message 3" }, Subjects(Path.Combine(output, "mail", "sub", "Archive.mbox")));
 
             app.Send("click Back");
@@ -137,9 +140,12 @@ namespace CalnoTro.Tests
             string csv = File.ReadAllText(Path.Combine(output, "mail", "Inbox.csv"));
             string attachments = Path.Combine(output, "mail", "Attachments");
             Assert.StartsWith("\uFEFF\"Date\",\"Subject\",\"Body\",\"From:\",\"To:\",\"CC:\",\"Attachments:\",\"Attachments Path:\"\r\n\"", csv);
-            Assert.Contains(",\"Grüße aus Köln\",\"Body of message 1.\n>From the quoted line.\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"\",\r\n", csv);
-            Assert.EndsWith(",\"Message 2\",\"Body of message 2.\n>From the quoted line.\",\"alice@example.com\",\"Bob Receiver\",\"Carol\",\"notes.txt; \",\"" + attachments + "\",", csv);
+            Assert.Contains(",\"Grüße aus Köln\",\"Body of message 1.\nFrom here a line.\n>From the quoted line.\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"\",\r\n", csv);
+            Assert.EndsWith(",\"Message 2\",\"Body of message 2.\nFrom here a line.\n>From the quoted line.\",\"alice@example.com\",\"Bob Receiver\",\"Carol\",\"notes.txt; \",\"" + attachments + "\",", csv);
             Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(attachments, "notes.txt")));
+            // An HTML-only body as text, without its style rules.
+            string archive = File.ReadAllText(Path.Combine(output, "mail", "sub", "Archive.csv"));
+            Assert.Contains(",\"Message 3\",\"Hi\nThere\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"report.txt; forwarded.eml; \",", archive);
         }
 
         [Fact]
