@@ -179,12 +179,12 @@ namespace CalnoTro
 				exportTimer.Stop();
                 Log.WriteLog("\n");
                 Log.WriteLog("Conversion completed successfully");
-                System.Diagnostics.Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BrimeRel/MBOXConverter/SavingLog.txt");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BrimeRel/MBOXConverter/SavingLog.txt") { UseShellExecute = true });
                 // Online account exports have no local folder, so only file formats open the
                 // destination in the Finder.
                 if (variables.exportType != "Office 365" && variables.exportType != "Gmail" && variables.exportType != "Yahoo" && variables.exportType != "Outlook.com" && variables.exportType != "IMAP")
                 {
-                    System.Diagnostics.Process.Start(variables.destination);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(variables.destination) { UseShellExecute = true });
 
                 }
 
@@ -223,10 +223,10 @@ namespace CalnoTro
                 Back.Hidden = false;
                 Log.WriteLog("\n");
                 Log.WriteLog("Conversion completed successfully");
-                System.Diagnostics.Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BrimeRel/MBOXConverter/SavingLog.txt");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BrimeRel/MBOXConverter/SavingLog.txt") { UseShellExecute = true });
                 if (variables.exportType != "Office 365" && variables.exportType != "Gmail" && variables.exportType != "Yahoo" && variables.exportType != "Outlook.com" && variables.exportType != "IMAP")
                 {
-                    System.Diagnostics.Process.Start(variables.destination);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(variables.destination) { UseShellExecute = true });
 
                 }
             }
@@ -1313,7 +1313,7 @@ namespace CalnoTro
 
         partial void buyBtn(NSObject sender)
         {
-            System.Diagnostics.Process.Start("https://www.brimerel.example/mbox/");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.brimerel.example/mbox/") { UseShellExecute = true });
         }
 
         partial void embedAttachClick(NSObject sender)
@@ -1471,7 +1471,7 @@ namespace CalnoTro
 
         partial void helpBtn(NSObject sender)
         {
-            System.Diagnostics.Process.Start("https://www.brimerel.example/mbox/");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.brimerel.example/mbox/") { UseShellExecute = true });
         }
 
         /// <summary>
@@ -1724,12 +1724,12 @@ namespace CalnoTro
 
         partial void supportBtn(NSObject sender)
         {
-            System.Diagnostics.Process.Start("https://www.brimerel.example/support.html");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.brimerel.example/support.html") { UseShellExecute = true });
         }
 
         partial void viewReportClick(NSObject sender)
         {
-            System.Diagnostics.Process.Start(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BrimeRel/MBOXConverter/SavingLog.txt");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/BrimeRel/MBOXConverter/SavingLog.txt") { UseShellExecute = true });
         }
 
 

@@ -9,7 +9,8 @@ namespace CalnoTro.Tests
 {
     /// <summary>
     /// The program started as a user starts it (dotnet CalnoTro.dll in its own folder), with a
-    /// temporary HOME, driven by typed commands.
+    /// temporary HOME, driven by typed commands. An xdg-open of its own, first on its PATH, records
+    /// what the program opens in HOME/opened.txt.
     /// </summary>
     sealed class App : IDisposable
     {
@@ -23,6 +24,9 @@ namespace CalnoTro.Tests
             Home = Directory.CreateTempSubdirectory("calnotro-").FullName;
             Directory.CreateDirectory(Desktop);
             prepareHome?.Invoke(Home);
+            string bin = Directory.CreateDirectory(Path.Combine(Home, "bin")).FullName;
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> \"$HOME/opened.txt\"\n");
+            File.SetUnixFileMode(Path.Combine(bin, "xdg-open"), UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
             var start = new ProcessStartInfo("dotnet", "CalnoTro.dll")
             {
                 WorkingDirectory = AppContext.BaseDirectory,
@@ -31,6 +35,7 @@ namespace CalnoTro.Tests
                 RedirectStandardError = true,
             };
             start.Environment["HOME"] = Home;
+            start.Environment["PATH"] = bin + ":" + Environment.GetEnvironmentVariable("PATH");
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -43,6 +48,17 @@ namespace CalnoTro.Tests
         public string Home { get; }
 
         public string Desktop => Path.Combine(Home, "Desktop");
+
+        /// <summary>Waits until the program has opened that many paths or addresses, and returns them all.</summary>
+        public string[] Opened(int count)
+        {
+            string file = Path.Combine(Home, "opened.txt");
+            var until = DateTime.Now.AddSeconds(30);
+            string[] opened;
+            while ((opened = File.Exists(file) ? File.ReadAllLines(file) : new string[0]).Length < count && DateTime.Now < until)
+                Thread.Sleep(50);
+            return opened;
+        }
 
         public void Send(params string[] lines)
         {

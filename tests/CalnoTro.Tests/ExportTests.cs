@@ -47,6 +47,8 @@ namespace CalnoTro.Tests
         /// <summary>The folder that the last export made under the destination.</summary>
         internal static string Output(string destination) => Directory.GetDirectories(destination, "BrimeRel_*").OrderBy(Directory.GetLastWriteTime).Last();
 
+        static string LogPath(App app) => Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt");
+
         static string Date(int number, string format) => new DateTimeOffset(2024, 1, 1, 10, 0, 0, TimeSpan.Zero).AddDays(number).LocalDateTime.ToString(format);
 
         [Fact]
@@ -66,12 +68,19 @@ namespace CalnoTro.Tests
             Assert.Contains("\nFrom here a line.\n>From the quoted line.\n", eml);
             Assert.Single(Directory.GetFiles(Path.Combine(output, "mail", "sub", "Archive"), "*.eml"));
 
-            string log = File.ReadAllText(Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt"));
+            string log = File.ReadAllText(LogPath(app));
             Assert.Contains("Saving Type : EML", log);
             // The total after the slash is the count that the counting thread had by then.
             Assert.Contains("Path : " + Path.Combine(app.Home, "mail", "Inbox.mbox") + "\nTotal Messages Converted : 3/", log);
             Assert.Contains("Destination Path : " + output, log);
             Assert.Contains("Conversion completed successfully", log);
+
+            Assert.Equal(new[] { LogPath(app), output }, app.Opened(2).OrderBy(o => o, StringComparer.Ordinal));
+            string shown = app.Show();
+            Assert.Contains("button viewReport \"View Report\"", shown);
+            Assert.DoesNotContain("button Next", shown);
+            app.Send("click View Report");
+            Assert.Equal(LogPath(app), app.Opened(3)[2]);
         }
 
         [Fact]
@@ -191,7 +200,14 @@ namespace CalnoTro.Tests
             app.Alert("Aborted", "Ok");
             app.Alert("Aborted");
             Assert.InRange(Exported(app.Show()), atCancel + 1, 499);
-            Assert.Contains("button Back \"Back\"", app.Show());
+            Assert.Equal(new[] { LogPath(app), Output(app.Desktop) }, app.Opened(2).OrderBy(o => o, StringComparer.Ordinal));
+            string shown = app.Show();
+            Assert.Contains("\nbutton viewReport \"View Report\"\n", shown);
+            Assert.Contains("\nbutton Back \"Back\"\n", shown);
+
+            app.Send("click Back");
+            Export(app);
+            Assert.Contains("label totalFiles \"Total file(s) exported : 500\"", app.Show());
         }
     }
 }

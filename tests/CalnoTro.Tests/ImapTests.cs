@@ -40,7 +40,10 @@ namespace CalnoTro.Tests
             Assert.Equal(new[] { "Message 0", "Grüße aus Köln", "Message 2" }, Subjects("mail/Inbox"));
             Assert.Equal(new[] { "Message 3" }, Subjects("mail/sub/Archive"));
             Assert.Equal(25, Subjects("mail/Big").Length);
-            Assert.Contains("Destination Path : Check your IMAP account", File.ReadAllText(Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt")));
+            string log = Path.Combine(app.Desktop, "BrimeRel", "MBOXConverter", "SavingLog.txt");
+            Assert.Contains("Destination Path : Check your IMAP account", File.ReadAllText(log));
+            // An upload opens the log only.
+            Assert.Equal(new[] { log }, app.Opened(1));
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.IO;
 using Xunit;
 
@@ -199,10 +201,7 @@ namespace CalnoTro.Tests
         {
             using var app = new App();
             app.Send("click Buy Now", "click Help", "click Support");
-            // Process.Start can't open a web page on Linux: the host prints each attempt's exception.
-            app.WaitFor("'https://www.brimerel.example/mbox/'");
-            app.WaitFor("'https://www.brimerel.example/mbox/'");
-            app.WaitFor("'https://www.brimerel.example/support.html'");
+            Assert.Equal(new[] { "https://www.brimerel.example/mbox/", "https://www.brimerel.example/mbox/", "https://www.brimerel.example/support.html" }, app.Opened(3).OrderBy(o => o, StringComparer.Ordinal));
         }
     }
 }
