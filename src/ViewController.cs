@@ -198,7 +198,7 @@ namespace CalnoTro
                 
                 
                 // Product type "1" is the demo level. The readconfigfile method also returns "1"
-                // when the config file is missing or unreadable.
+                // when the config file is missing, unreadable or holds no product type.
                 if (variables.productType == "1")
                 {
                     
@@ -1150,7 +1150,7 @@ namespace CalnoTro
         /// </summary>
         public string readconfigfile(string strFileName, string strDataToRead)
         {
-            string strRetString = "";
+            string strRetString = "1";
 
             try
             {

@@ -181,19 +181,25 @@ namespace CalnoTro.Tests
             app.WaitFor("Sheet closed: AboutUsDialogue");
         }
 
-        [Fact]
-        public void AnUnreadableConfigFileAlertsAndLeavesTheDemo()
+        /// <summary>A config file that can't be read alerts; one that holds no product type doesn't.</summary>
+        [Theory]
+        [InlineData("not written by the program\n", true)]
+        [InlineData("", false)]
+        public void AConfigFileWithoutAProductTypeLeavesTheDemo(string config, bool unreadable)
         {
             using var app = new App(home =>
             {
                 Directory.CreateDirectory(Path.Combine(home, ".BrimeRel"));
-                File.WriteAllText(Path.Combine(home, ".BrimeRel", "MBOXConverter.config"), "not written by the program\n");
+                File.WriteAllText(Path.Combine(home, ".BrimeRel", "MBOXConverter.config"), config);
             }, false);
-            app.Alert("ErrorCode008: Error in reading product config file.");
+            if (unreadable)
+                app.Alert("ErrorCode008: Error in reading product config file.");
             app.WaitFor("== end ==");
-            string shown = app.Show();
+            string shown = ToOptions(app, Data.Mailbox(app.Home, "big.mbox", 30));
             Assert.Contains("BrimeRel MBOX Converter - Demo Version", shown);
             Assert.Contains("button ActLic \"Activate\"", shown);
+            Assert.Contains("Demo version will convert upto 25 emails", ExportTests.Export(app, "set exportType EML"));
+            Assert.Equal(25, Directory.GetFiles(Path.Combine(ExportTests.Output(app.Desktop), "big")).Length);
         }
 
         [Fact]
