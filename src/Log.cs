@@ -21,8 +21,14 @@ namespace CalnoTro
             }
         }
 
-        public static void WriteLog(string line) => Append("SavingLog.txt", line);
+        public static void WriteLog(string line)
+        {
+            Append("SavingLog.txt", line);
+        }
 
-        public static void WriteErrorLog(string line) => Append("ErrorLog.txt", line);
+        public static void WriteErrorLog(string line)
+        {
+            Append("ErrorLog.txt", line);
+        }
     }
 }

@@ -31,7 +31,13 @@ namespace CalnoTro
         public List<Node> Tab2TableList { get; } = new List<Node>();
 
         /// <summary>The root (no path) and folders hold rows; mailbox files don't.</summary>
-        public bool IsItemGroup => FullPath.Length == 0 || Directory.Exists(FullPath);
+        public bool IsItemGroup
+        {
+            get
+            {
+                return FullPath.Length == 0 || Directory.Exists(FullPath);
+            }
+        }
     }
 
     /// <summary>A file or folder that the user added on the first tab.</summary>

@@ -10,7 +10,10 @@ namespace CalnoTro
     {
         public List<SelectedPath> Paths = new List<SelectedPath>();
 
-        public override nint GetRowCount(NSTableView tableView) => Paths.Count;
+        public override nint GetRowCount(NSTableView tableView)
+        {
+            return Paths.Count;
+        }
     }
 
     public class PathTableDelegate : NSTableViewDelegate
@@ -22,8 +25,10 @@ namespace CalnoTro
             this.dataSource = dataSource;
         }
 
-        public override NSView GetViewForItem(NSTableView tableView, NSTableColumn tableColumn, nint row) =>
-            NSTextField.CreateLabel(dataSource.Paths[(int)row].MBOXPath);
+        public override NSView GetViewForItem(NSTableView tableView, NSTableColumn tableColumn, nint row)
+        {
+            return NSTextField.CreateLabel(dataSource.Paths[(int)row].MBOXPath);
+        }
     }
 
     /// <summary>The mailbox tree: Tab2TableList holds the root node.</summary>
@@ -31,13 +36,25 @@ namespace CalnoTro
     {
         public List<Node> Tab2TableList = new List<Node>();
 
-        List<Node> Children(NSObject item) => item == null ? Tab2TableList : ((Node)item).Tab2TableList;
+        List<Node> Children(NSObject item)
+        {
+            return item == null ? Tab2TableList : ((Node)item).Tab2TableList;
+        }
 
-        public override nint GetChildrenCount(NSOutlineView outlineView, NSObject item) => Children(item).Count;
+        public override nint GetChildrenCount(NSOutlineView outlineView, NSObject item)
+        {
+            return Children(item).Count;
+        }
 
-        public override NSObject GetChild(NSOutlineView outlineView, nint childIndex, NSObject item) => Children(item)[(int)childIndex];
+        public override NSObject GetChild(NSOutlineView outlineView, nint childIndex, NSObject item)
+        {
+            return Children(item)[(int)childIndex];
+        }
 
-        public override bool ItemExpandable(NSOutlineView outlineView, NSObject item) => ((Node)item).IsItemGroup;
+        public override bool ItemExpandable(NSOutlineView outlineView, NSObject item)
+        {
+            return ((Node)item).IsItemGroup;
+        }
     }
 
     /// <summary>Shows each row as a check box; ticking a group ticks or unticks all below it.</summary>
@@ -95,7 +112,10 @@ namespace CalnoTro
     {
         public List<ExportTable> ExportList = new List<ExportTable>();
 
-        public override nint GetRowCount(NSTableView tableView) => ExportList.Count;
+        public override nint GetRowCount(NSTableView tableView)
+        {
+            return ExportList.Count;
+        }
     }
 
     public class ExportTableDelegate : NSTableViewDelegate

@@ -9,7 +9,7 @@ using MailKit.Security;
 
 namespace Aspose.Email.Clients
 {
-    public enum SecurityOptions { None, SSLExplicit, SSLImplicit, Auto }
+    public enum SecurityOptions { Auto }
 }
 
 namespace Aspose.Email.Clients.Imap
@@ -57,14 +57,7 @@ namespace Aspose.Email.Clients.Imap
                 if (client == null || !client.IsConnected)
                 {
                     client = new MailKit.Net.Imap.ImapClient { Timeout = Timeout };
-                    var security = SecurityOptions switch
-                    {
-                        SecurityOptions.None => SecureSocketOptions.None,
-                        SecurityOptions.SSLExplicit => SecureSocketOptions.StartTls,
-                        SecurityOptions.SSLImplicit => SecureSocketOptions.SslOnConnect,
-                        _ => SecureSocketOptions.Auto,
-                    };
-                    client.Connect(host, port, security);
+                    client.Connect(host, port, SecureSocketOptions.Auto);
                     client.Authenticate(username, password);
                 }
                 return call(client);
@@ -135,12 +128,12 @@ namespace Aspose.Email.Clients.Exchange
 {
     public class ExchangeMailboxInfo
     {
-        public string RootUri { get; set; }
+        public string RootUri { get; }
     }
 
     public class ExchangeFolderInfo
     {
-        public string Uri { get; set; }
+        public string Uri { get; }
     }
 
     public class ExchangeFolderInfoCollection : List<ExchangeFolderInfo>

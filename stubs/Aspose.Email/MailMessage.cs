@@ -96,10 +96,10 @@ namespace Aspose.Email
     }
 
     [Flags]
-    public enum HtmlFormatOptions { None = 0, WriteHeader = 1, DisplayAsOutlook = 2 }
+    public enum HtmlFormatOptions { WriteHeader = 1, DisplayAsOutlook = 2 }
 
     [Flags]
-    public enum MhtFormatOptions { None = 0, WriteHeader = 1, DisplayAsOutlook = 2 }
+    public enum MhtFormatOptions { WriteHeader = 1, DisplayAsOutlook = 2 }
 
     public class HtmlSaveOptions : SaveOptions
     {

@@ -1,7 +1,6 @@
 // Plain stand-in for Aspose.Email's Outlook PST storage: no served package writes PST files. It
 // keeps the folder tree and the messages (as MIME) in a JSON file at the .pst path, written through
-// on each change, and reads it back with FromFile. Only the members that the program and the tests
-// call.
+// on each change, and reads it back with FromFile. Only the members that the program calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +10,7 @@ using Aspose.Email.Mapi;
 
 namespace Aspose.Email.Storage.Pst
 {
-    public enum FileFormatVersion { Ansi, Unicode }
+    public enum FileFormatVersion { Unicode }
 
     public class PersonalStorage
     {
@@ -59,10 +58,6 @@ namespace Aspose.Email.Storage.Pst
             this.data = data;
         }
 
-        public string DisplayName => data.Name;
-
-        public int ContentCount => data.Messages.Count;
-
         public FolderInfo AddSubFolder(string name)
         {
             var folder = new PersonalStorage.FolderData { Name = name };
@@ -77,8 +72,6 @@ namespace Aspose.Email.Storage.Pst
             var folder = data.Folders.FirstOrDefault(f => f.Name == name);
             return folder == null ? null : new FolderInfo(storage, folder);
         }
-
-        public List<FolderInfo> GetSubFolders() => data.Folders.Select(f => new FolderInfo(storage, f)).ToList();
 
         public string AddMessage(MapiMessage message)
         {

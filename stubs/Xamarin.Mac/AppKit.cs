@@ -7,11 +7,11 @@ using Foundation;
 
 namespace AppKit
 {
-    public enum NSAlertStyle : ulong { Warning, Informational, Critical }
+    public enum NSAlertStyle : ulong { Informational = 1, Critical = 2 }
 
-    public enum NSCellStateValue : long { Mixed = -1, Off = 0, On = 1 }
+    public enum NSCellStateValue : long { Off = 0, On = 1 }
 
-    public enum NSWindowButton : ulong { CloseButton, MiniaturizeButton, ZoomButton }
+    public enum NSWindowButton : ulong { CloseButton }
 
     public enum NSImageName { Caution }
 
@@ -27,8 +27,6 @@ namespace AppKit
         internal NSTabViewItem TabItem;
 
         public NSView() { }
-
-        public NSView(IntPtr handle) : base(handle) { }
 
         public virtual bool Hidden { get; set; }
 
@@ -121,7 +119,7 @@ namespace AppKit
     {
         public NSMenuItem(string title) { Title = title; }
 
-        public string Title { get; set; }
+        public string Title { get; }
     }
 
     public class NSPopUpButton : NSButton
@@ -260,8 +258,6 @@ namespace AppKit
 
     public class NSViewController : NSObject
     {
-        public NSViewController() { }
-
         public NSViewController(IntPtr handle) : base(handle) { }
 
         public NSView View { get; set; }
@@ -281,16 +277,13 @@ namespace AppKit
 
     public class NSStoryboardSegue : NSObject
     {
-        public NSStoryboardSegue(string identifier, NSObject source, NSObject destination)
+        public NSStoryboardSegue(string identifier, NSObject destination)
         {
             Identifier = identifier;
-            SourceController = source;
             DestinationController = destination;
         }
 
         public string Identifier { get; }
-
-        public NSObject SourceController { get; }
 
         public NSObject DestinationController { get; }
     }

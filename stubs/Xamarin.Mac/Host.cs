@@ -234,7 +234,7 @@ namespace AppKit
         static void PerformSegue(NSViewController source, string identifier, string destination, NSObject sender)
         {
             var controller = Instantiate(elements[destination]);
-            source.PrepareForSegue(new NSStoryboardSegue(identifier, source, controller), sender);
+            source.PrepareForSegue(new NSStoryboardSegue(identifier, controller), sender);
             sheets.Add(controller);
             controller.ViewWillAppear();
             PrintWindow();

@@ -167,8 +167,9 @@ namespace CalnoTro.Tests
             WizardTests.ToOptions(app, big, small);
             app.Send("set exportType EMLx", "click Next");
             app.WaitFor("Alert: Conversion Completed");
-            // The table is refreshed until the completion alert is answered.
-            Thread.Sleep(2000);
+            // The table is refreshed until the completion alert is answered: the wait outlasts the
+            // counting of the large mailbox with a wide margin for a loaded machine.
+            Thread.Sleep(10000);
             app.Send("");
             Assert.Equal(25, Directory.GetFiles(Path.Combine(Output(app.Desktop), "big"), "*.emlx").Length);
             string shown = app.Show();

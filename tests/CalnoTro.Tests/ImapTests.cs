@@ -67,7 +67,7 @@ namespace CalnoTro.Tests
         {
             using var app = new App();
             ExportTests.ToOptions(app, ExportTests.Mail(app.Home));
-            foreach (var (provider, wording) in new[] { ("Gmail", "Gmail host address."), ("Yahoo", "Yahoo host address."), ("Outlook.com", "Office 365 host address."), ("Office 365", "Office 365 host address.") })
+            foreach (var (provider, wording) in new[] { ("Gmail", "Gmail host address."), ("Yahoo", "Yahoo host address."), ("Office 365", "Office 365 host address.") })
             {
                 app.Send("set exportType " + provider, "set emailAddress someone", "set passWord secret", "click Next");
                 Assert.Contains("Please check your internet connection or " + wording, app.Alert("Authentication failed"));

@@ -1,13 +1,22 @@
 using System.IO;
 using System.Linq;
-using Aspose.Email.Storage.Pst;
+using System.Text.Json;
 using Xunit;
 
 namespace CalnoTro.Tests
 {
-    /// <summary>The PST exports, read back with PersonalStorage.FromFile.</summary>
+    /// <summary>The PST exports, read from the stand-in's file: a JSON tree of folders, each with
+    /// its Name, Messages and Folders.</summary>
     public class PstExportTests
     {
+        static JsonElement Root(string pst) => JsonDocument.Parse(File.ReadAllText(pst)).RootElement;
+
+        static string[] Folders(JsonElement folder) => folder.GetProperty("Folders").EnumerateArray().Select(f => f.GetProperty("Name").GetString()).OrderBy(n => n).ToArray();
+
+        static JsonElement Folder(JsonElement folder, string name) => folder.GetProperty("Folders").EnumerateArray().Single(f => f.GetProperty("Name").GetString() == name);
+
+        static int Messages(JsonElement folder) => folder.GetProperty("Messages").GetArrayLength();
+
         [Fact]
         public void OnePstHoldsAFolderPerTagPartWithSharedFoldersReused()
         {
@@ -17,15 +26,15 @@ namespace CalnoTro.Tests
             ExportTests.ToOptions(app, mail);
             ExportTests.Export(app, "set exportType PST");
 
-            var root = PersonalStorage.FromFile(Path.Combine(ExportTests.Output(app.Desktop), "BrimeRelConvertedPST.pst")).RootFolder;
-            Assert.Equal(new[] { "mail" }, root.GetSubFolders().Select(f => f.DisplayName));
-            var folder = root.GetSubFolder("mail");
-            Assert.Equal(new[] { "Inbox", "sub" }, folder.GetSubFolders().Select(f => f.DisplayName).OrderBy(n => n));
-            Assert.Equal(3, folder.GetSubFolder("Inbox").ContentCount);
-            var sub = folder.GetSubFolder("sub");
-            Assert.Equal(new[] { "Archive", "Big" }, sub.GetSubFolders().Select(f => f.DisplayName).OrderBy(n => n));
-            Assert.Equal(1, sub.GetSubFolder("Archive").ContentCount);
-            Assert.Equal(25, sub.GetSubFolder("Big").ContentCount);
+            var root = Root(Path.Combine(ExportTests.Output(app.Desktop), "BrimeRelConvertedPST.pst"));
+            Assert.Equal(new[] { "mail" }, Folders(root));
+            var folder = Folder(root, "mail");
+            Assert.Equal(new[] { "Inbox", "sub" }, Folders(folder));
+            Assert.Equal(3, Messages(Folder(folder, "Inbox")));
+            var sub = Folder(folder, "sub");
+            Assert.Equal(new[] { "Archive", "Big" }, Folders(sub));
+            Assert.Equal(1, Messages(Folder(sub, "Archive")));
+            Assert.Equal(25, Messages(Folder(sub, "Big")));
         }
 
         [Fact]
@@ -37,11 +46,11 @@ namespace CalnoTro.Tests
 
             string output = ExportTests.Output(app.Desktop);
             Assert.False(File.Exists(Path.Combine(output, "BrimeRelConvertedPST.pst")));
-            var inbox = PersonalStorage.FromFile(Path.Combine(output, "mail", "Inbox", "Inbox.pst")).RootFolder;
-            Assert.Equal(new[] { "Inbox" }, inbox.GetSubFolders().Select(f => f.DisplayName));
-            Assert.Equal(3, inbox.GetSubFolder("Inbox").ContentCount);
-            var archive = PersonalStorage.FromFile(Path.Combine(output, "mail", "sub", "Archive", "Archive.pst")).RootFolder;
-            Assert.Equal(1, archive.GetSubFolder("Archive").ContentCount);
+            var inbox = Root(Path.Combine(output, "mail", "Inbox", "Inbox.pst"));
+            Assert.Equal(new[] { "Inbox" }, Folders(inbox));
+            Assert.Equal(3, Messages(Folder(inbox, "Inbox")));
+            var archive = Root(Path.Combine(output, "mail", "sub", "Archive", "Archive.pst"));
+            Assert.Equal(1, Messages(Folder(archive, "Archive")));
         }
     }
 }

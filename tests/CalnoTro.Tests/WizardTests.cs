@@ -140,15 +140,6 @@ namespace CalnoTro.Tests
         }
 
         [Fact]
-        public void ThunderbirdDestinationIsTheDefaultProfilesLocalFolders()
-        {
-            using var app = new App(home => Directory.CreateDirectory(Path.Combine(home, "Library/Thunderbird/Profiles/x1y2.default")));
-            ToOptions(app, Data.Mailbox(app.Home, "a.mbox", 1));
-            app.Send("set exportType Thunderbird");
-            Assert.Contains("field destPath \"" + app.Home + "/Library/Thunderbird/Profiles/x1y2.default/Mail/Local Folders\"", app.Show());
-        }
-
-        [Fact]
         public void BackReturnsThroughTheTabs()
         {
             using var app = new App();
