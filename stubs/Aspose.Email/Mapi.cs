@@ -24,7 +24,8 @@ namespace Aspose.Email.Mapi
         {
             Mime = mime;
             Attachments = new MapiAttachmentCollection();
-            Attachments.AddRange(mime.Attachments.Where(a => a is MimePart || a is MessagePart).Select(a => new MapiAttachment(a)));
+            // An attached message counts with or without a disposition.
+            Attachments.AddRange(mime.BodyParts.Where(e => e is MessagePart || (e is MimePart && e.IsAttachment)).Select(e => new MapiAttachment(e)));
         }
 
         public static MapiMessage FromMailMessage(MailMessage message) => new MapiMessage(message.Mime);

@@ -11,7 +11,7 @@ namespace CalnoTro.Tests
     static class Data
     {
         /// <summary>A text message, or HTML only when html is given; with a text attachment, and an
-        /// attached message, when given.</summary>
+        /// attached message (without a disposition), when given.</summary>
         public static string Message(int number, string subject = null, string attachment = null, string cc = null, string html = null, string attachedMessage = null)
         {
             subject ??= "Message " + number;
@@ -31,7 +31,7 @@ namespace CalnoTro.Tests
                 .Append("--b\nContent-Type: text/plain; name=\"").Append(attachment).Append("\"\nContent-Disposition: attachment; filename=\"").Append(attachment)
                 .Append("\"\nContent-Transfer-Encoding: base64\n\n").Append(Convert.ToBase64String(Encoding.UTF8.GetBytes("Content of " + attachment))).Append('\n');
             if (attachedMessage != null)
-                text.Append("--b\nContent-Type: message/rfc822\nContent-Disposition: attachment; filename=\"forwarded.eml\"\n\n").Append(attachedMessage);
+                text.Append("--b\nContent-Type: message/rfc822\n\n").Append(attachedMessage);
             return text.Append("--b--\n").ToString();
         }
 

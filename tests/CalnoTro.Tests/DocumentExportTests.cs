@@ -47,7 +47,7 @@ namespace CalnoTro.Tests
             Assert.Equal("Content of notes.txt", Run("pdfdetach", "-save", "1", "-o", "/dev/stdout", pdf));
             Assert.Contains("Subject: Grüße aus Köln", Run("pdftotext", Path.Combine(inbox, Name(1, "Grüße aus Köln", "pdf")), "-"));
             string archive = Directory.GetFiles(Path.Combine(Path.GetDirectoryName(inbox), "sub", "Archive")).Single();
-            Assert.Contains(": forwarded.eml\n", Run("pdfdetach", "-list", archive));
+            Assert.Contains(": Forwarded\n", Run("pdfdetach", "-list", archive));
         }
 
         [Fact]

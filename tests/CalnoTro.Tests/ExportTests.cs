@@ -96,7 +96,8 @@ namespace CalnoTro.Tests
                 + "<b>Cc:</b> &quot;Carol&quot; &lt;carol@example.com&gt;<br>\n<b>Subject:</b> Message 2<br>\n<hr>\nBody of message 2.<br>\nFrom here a line.<br>\n&gt;From the quoted line.", html);
             Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(inbox, "Attachments", "notes.txt")));
             Assert.True(File.Exists(Path.Combine(output, "mail", "sub", "Archive", "Attachments", "report.txt")));
-            Assert.Equal("Forwarded", MimeMessage.Load(Path.Combine(output, "mail", "sub", "Archive", "Attachments", "forwarded.eml")).Subject);
+            // An attached message without a file name is named by its subject.
+            Assert.Equal("Forwarded", MimeMessage.Load(Path.Combine(output, "mail", "sub", "Archive", "Attachments", "Forwarded")).Subject);
 
             app.Send("click Back");
             Export(app, "set exportType MHT");
@@ -154,7 +155,7 @@ namespace CalnoTro.Tests
             Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(attachments, "notes.txt")));
             // An HTML-only body as text, without its style rules.
             string archive = File.ReadAllText(Path.Combine(output, "mail", "sub", "Archive.csv"));
-            Assert.Contains(",\"Message 3\",\"Hi\nThere\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"report.txt; forwarded.eml; \",", archive);
+            Assert.Contains(",\"Message 3\",\"Hi\nThere\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"report.txt; Forwarded; \",", archive);
         }
 
         [Fact]
