@@ -77,17 +77,18 @@ namespace CalnoTro
 				variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 				variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-				variables.totItenCountlist.Insert(variables.fileCount, 0);
+				lock (variables.totItenCountlist)
+					variables.totItenCountlist.Insert(variables.fileCount, 0);
 				// fileCountdisp counts files started, including one that is later skipped or
 				// stopped. fileCount only advances when a file completes.
 				variables.fileCountdisp = variables.fileCountdisp + 1;
 
 				// The second argument tells the mbox reader not to leave its stream open. Reading
 				// is read-only, so the source file is never changed.
-				MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+				using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 				// Counting runs in parallel so the export does not wait for a full scan of the
 				// file.
-				new Thread(new ThreadStart(countingmbox)).Start();
+				new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 				string savepath1 = null;
 				try
 				{
@@ -116,17 +117,18 @@ namespace CalnoTro
 					}
 					catch
 					{
-						// On a failed save the next message is read inside the catch. If that read
-						// throws too, the exception leaves this method.
+						// On a failed save the next message is read inside the catch. After the last
+						// message it is null and the loop ends; a read that throws leaves this method.
 						msg = mboxReader.ReadNextMessage();
-						msg.BodyEncoding = Encoding.UTF8;
+						if (msg != null)
+							msg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 					try
 					{
 						// When the last message has been read, this read yields null and the
-						// encoding assignment throws. That takes the continue path with msg
-						// unchanged.
+						// encoding assignment throws. That takes the continue path with msg null,
+						// so the loop ends.
 						msg = mboxReader.ReadNextMessage();
 						msg.BodyEncoding = Encoding.UTF8;
 					}
@@ -271,6 +273,8 @@ namespace CalnoTro
 					}
 					folder = parentfolder;
 				}
+				// A separate PST is released when its source file is done, on every path.
+				using PersonalStorage separatePst = pst;
 				if (variables.stopExport)
 					break;
 
@@ -278,14 +282,15 @@ namespace CalnoTro
 				variables.totExportedCountlist.Insert(variables.fileCount, 0);
 				variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
 
-				variables.totItenCountlist.Insert(variables.fileCount, 0);
+				lock (variables.totItenCountlist)
+					variables.totItenCountlist.Insert(variables.fileCount, 0);
 				variables.fileCountdisp = variables.fileCountdisp + 1;
 
-				MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+				using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 				MailMessage msg = null;
 				if (variables.stopExport)
 					break;
-				new Thread(new ThreadStart(countingmbox)).Start();
+				new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 				try
 				{
 					msg = mboxReader.ReadNextMessage();
@@ -314,7 +319,8 @@ namespace CalnoTro
 					catch
 					{
 						msg = mboxReader.ReadNextMessage();
-						msg.BodyEncoding = Encoding.UTF8;
+						if (msg != null)
+							msg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 
@@ -348,6 +354,8 @@ namespace CalnoTro
 				Log.WriteLog("Total Messages Converted : " + variables.emailCount.ToString() + "/" + variables.totItenCountlist[variables.fileCount]);
 				variables.fileCount++;
 			}
+			if (pstFile != null)
+				pstFile.Dispose();
 			variables.exportStatus = "";
 			Log.WriteLog("\n");
 			Log.WriteLog("Destination Path : " + variables.destination);
@@ -398,16 +406,17 @@ namespace CalnoTro
 					variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 					variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-					variables.totItenCountlist.Insert(variables.fileCount, 0);
+					lock (variables.totItenCountlist)
+						variables.totItenCountlist.Insert(variables.fileCount, 0);
 					variables.fileCountdisp = variables.fileCountdisp + 1;
 
-					MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+					using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 					if (variables.stopExport)
 					{
 						variables.exportStatus = "Aborted";
 						break;
 					}
-					new Thread(new ThreadStart(countingmbox)).Start();
+					new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 					string savepath1 = null;
 					try
 					{
@@ -474,7 +483,8 @@ namespace CalnoTro
 								// Reached only if building the name throws. The HTML file is
 								// removed so no intermediate is left behind.
 								msg = mboxReader.ReadNextMessage();
-								msg.BodyEncoding = Encoding.UTF8;
+								if (msg != null)
+									msg.BodyEncoding = Encoding.UTF8;
 
 								if (File.Exists(savepath1))
 									File.Delete(savepath1);
@@ -491,9 +501,9 @@ namespace CalnoTro
 							// folder under the message's destination directory.
 							string embededfiles_path = Path.Combine(destpath, "Attachments");
 
-							try
+							foreach (MapiAttachment attachment in mapi.Attachments)
 							{
-								foreach (MapiAttachment attachment in mapi.Attachments)
+								try
 								{
 									string attachedFileName = string.Empty;
 									// Name precedence is long file name, then display name, then
@@ -517,7 +527,7 @@ namespace CalnoTro
 										attachment_name += attachedFileName;
 										attachment_name += "; ";
 									}
-									attachedFileName.Trim();
+									attachedFileName = attachedFileName.Trim();
 									// These replacements keep a name inside the attachments folder
 									// and avoid characters that some file systems reject.
 									attachedFileName = attachedFileName.Replace(':', '_');
@@ -561,9 +571,9 @@ namespace CalnoTro
 										attachment.Save(filepath1);
 									}
 								}
-							}
-							catch
-							{
+								catch
+								{
+								}
 							}
 
 							string alteredText1 = Encoding.UTF8.GetString(bytes);
@@ -649,6 +659,13 @@ namespace CalnoTro
 								}
 							}
 							catch { }
+							finally
+							{
+								// Without embedding, or when it failed, the document is closed
+								// too and its copy removed, so the Aspose.Words PDF stays alone.
+								pdfDoc.Close();
+								File.Delete(iTextFile);
+							}
 							// emailCount only rises after the PDF step, so a message that fails
 							// anywhere above is not counted.
 							if (variables.stopExport)
@@ -661,7 +678,8 @@ namespace CalnoTro
 						catch
 						{
 							msg = mboxReader.ReadNextMessage();
-							msg.BodyEncoding = Encoding.UTF8;
+							if (msg != null)
+								msg.BodyEncoding = Encoding.UTF8;
 							continue;
 						}
 						if (variables.stopExport)
@@ -744,16 +762,17 @@ namespace CalnoTro
 					variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 					variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-					variables.totItenCountlist.Insert(variables.fileCount, 0);
+					lock (variables.totItenCountlist)
+						variables.totItenCountlist.Insert(variables.fileCount, 0);
 					variables.fileCountdisp = variables.fileCountdisp + 1;
 
-					MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+					using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 					if (variables.stopExport)
 					{
 						variables.exportStatus = "Aborted";
 						break;
 					}
-					new Thread(new ThreadStart(countingmbox)).Start();
+					new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 					string savepath1 = null;
 					try
 					{
@@ -813,7 +832,8 @@ namespace CalnoTro
 							catch
 							{
 								msg = mboxReader.ReadNextMessage();
-								msg.BodyEncoding = Encoding.UTF8;
+								if (msg != null)
+									msg.BodyEncoding = Encoding.UTF8;
 
 								if (File.Exists(savepath1))
 									File.Delete(savepath1);
@@ -826,9 +846,9 @@ namespace CalnoTro
 							string attachment_name = string.Empty;
 							string embededfiles_path = Path.Combine(destpath, "Attachments");
 
-							try
+							foreach (MapiAttachment attachment in mapi.Attachments)
 							{
-								foreach (MapiAttachment attachment in mapi.Attachments)
+								try
 								{
 									string attachedFileName = string.Empty;
 									if (attachment.LongFileName != null)
@@ -849,7 +869,7 @@ namespace CalnoTro
 										attachment_name += attachedFileName;
 										attachment_name += "; ";
 									}
-									attachedFileName.Trim();
+									attachedFileName = attachedFileName.Trim();
 									attachedFileName = attachedFileName.Replace(':', '_');
 									attachedFileName = attachedFileName.Replace('*', '_');
 									attachedFileName = attachedFileName.Replace('?', '_');
@@ -889,8 +909,8 @@ namespace CalnoTro
 										attachment.Save(filepath1);
 									}
 								}
+								catch { }
 							}
-							catch { }
 
 							string alteredText1 = Encoding.UTF8.GetString(bytes);
 
@@ -925,7 +945,8 @@ namespace CalnoTro
 						catch
 						{
 							msg = mboxReader.ReadNextMessage();
-							msg.BodyEncoding = Encoding.UTF8;
+							if (msg != null)
+								msg.BodyEncoding = Encoding.UTF8;
 							continue;
 						}
 						if (variables.stopExport)
@@ -1006,16 +1027,17 @@ namespace CalnoTro
 					variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 					variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-					variables.totItenCountlist.Insert(variables.fileCount, 0);
+					lock (variables.totItenCountlist)
+						variables.totItenCountlist.Insert(variables.fileCount, 0);
 					variables.fileCountdisp = variables.fileCountdisp + 1;
 
-					MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+					using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 					if (variables.stopExport)
 					{
 						variables.exportStatus = "Aborted";
 						break;
 					}
-					new Thread(new ThreadStart(countingmbox)).Start();
+					new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 					string savepath1 = null;
 					try
 					{
@@ -1075,7 +1097,8 @@ namespace CalnoTro
 							catch
 							{
 								msg = mboxReader.ReadNextMessage();
-								msg.BodyEncoding = Encoding.UTF8;
+								if (msg != null)
+									msg.BodyEncoding = Encoding.UTF8;
 
 								if (File.Exists(savepath1))
 									File.Delete(savepath1);
@@ -1088,9 +1111,9 @@ namespace CalnoTro
 							string attachment_name = string.Empty;
 							string embededfiles_path = Path.Combine(destpath, "Attachments");
 
-							try
+							foreach (MapiAttachment attachment in mapi.Attachments)
 							{
-								foreach (MapiAttachment attachment in mapi.Attachments)
+								try
 								{
 									string attachedFileName = string.Empty;
 									if (attachment.LongFileName != null)
@@ -1111,7 +1134,7 @@ namespace CalnoTro
 										attachment_name += attachedFileName;
 										attachment_name += "; ";
 									}
-									attachedFileName.Trim();
+									attachedFileName = attachedFileName.Trim();
 									attachedFileName = attachedFileName.Replace(':', '_');
 									attachedFileName = attachedFileName.Replace('*', '_');
 									attachedFileName = attachedFileName.Replace('?', '_');
@@ -1152,8 +1175,8 @@ namespace CalnoTro
 										attachment.Save(filepath1);
 									}
 								}
+								catch { }
 							}
-							catch { }
 
 							string alteredText1 = Encoding.UTF8.GetString(bytes);
 
@@ -1187,7 +1210,8 @@ namespace CalnoTro
 						catch
 						{
 							msg = mboxReader.ReadNextMessage();
-							msg.BodyEncoding = Encoding.UTF8;
+							if (msg != null)
+								msg.BodyEncoding = Encoding.UTF8;
 							continue;
 						}
 						if (variables.stopExport)
@@ -1275,11 +1299,12 @@ namespace CalnoTro
 					variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 					variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-					variables.totItenCountlist.Insert(variables.fileCount, 0);
+					lock (variables.totItenCountlist)
+						variables.totItenCountlist.Insert(variables.fileCount, 0);
 					variables.fileCountdisp = variables.fileCountdisp + 1;
 
-					MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
-					new Thread(new ThreadStart(countingmbox)).Start();
+					using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+					new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 					string savepath1 = null;
 					if (variables.stopExport)
 					{
@@ -1322,9 +1347,9 @@ namespace CalnoTro
 							//create Attachments
 							string attachment_name = string.Empty;
 
-							try
+							foreach (MapiAttachment attachment in mapi.Attachments)
 							{
-								foreach (MapiAttachment attachment in mapi.Attachments)
+								try
 								{
 									string attachedFileName = string.Empty;
 									if (attachment.LongFileName != null)
@@ -1345,7 +1370,7 @@ namespace CalnoTro
 										attachment_name += attachedFileName;
 										attachment_name += "; ";
 									}
-									attachedFileName.Trim();
+									attachedFileName = attachedFileName.Trim();
 									attachedFileName = attachedFileName.Replace(':', '_');
 									attachedFileName = attachedFileName.Replace('*', '_');
 									attachedFileName = attachedFileName.Replace('?', '_');
@@ -1385,10 +1410,10 @@ namespace CalnoTro
 										attachment.Save(filepath1);
 									}
 								}
-							}
-							catch (Exception ex)
-							{
-								Debug.WriteLine(string.Format("{0} exception caught", ex));
+								catch (Exception ex)
+								{
+									Debug.WriteLine(string.Format("{0} exception caught", ex));
+								}
 							}
 							if (variables.stopExport)
 							{
@@ -1399,7 +1424,8 @@ namespace CalnoTro
 						catch
 						{
 							msg = mboxReader.ReadNextMessage();
-							msg.BodyEncoding = Encoding.UTF8;
+							if (msg != null)
+								msg.BodyEncoding = Encoding.UTF8;
 							continue;
 						}
 						if (variables.stopExport)
@@ -1483,11 +1509,12 @@ namespace CalnoTro
 					variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 					variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-					variables.totItenCountlist.Insert(variables.fileCount, 0);
+					lock (variables.totItenCountlist)
+						variables.totItenCountlist.Insert(variables.fileCount, 0);
 					variables.fileCountdisp = variables.fileCountdisp + 1;
 
-					MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
-					new Thread(new ThreadStart(countingmbox)).Start();
+					using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+					new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 					string savepath1 = null;
 					if (variables.stopExport)
 					{
@@ -1524,9 +1551,9 @@ namespace CalnoTro
 							//create Attachments
 							string attachment_name = string.Empty;
 
-							try
+							foreach (MapiAttachment attachment in mapi.Attachments)
 							{
-								foreach (MapiAttachment attachment in mapi.Attachments)
+								try
 								{
 									string attachedFileName = string.Empty;
 									if (attachment.LongFileName != null)
@@ -1547,7 +1574,7 @@ namespace CalnoTro
 										attachment_name += attachedFileName;
 										attachment_name += "; ";
 									}
-									attachedFileName.Trim();
+									attachedFileName = attachedFileName.Trim();
 									attachedFileName = attachedFileName.Replace(':', '_');
 									attachedFileName = attachedFileName.Replace('*', '_');
 									attachedFileName = attachedFileName.Replace('?', '_');
@@ -1586,10 +1613,10 @@ namespace CalnoTro
 										attachment.Save(filepath1);
 									}
 								}
-							}
-							catch (Exception ex)
-							{
-								Debug.WriteLine(string.Format("{0} exception caught", ex));
+								catch (Exception ex)
+								{
+									Debug.WriteLine(string.Format("{0} exception caught", ex));
+								}
 							}
 							if (variables.stopExport)
 							{
@@ -1600,7 +1627,8 @@ namespace CalnoTro
 						catch
 						{
 							msg = mboxReader.ReadNextMessage();
-							msg.BodyEncoding = Encoding.UTF8;
+							if (msg != null)
+								msg.BodyEncoding = Encoding.UTF8;
 							continue;
 						}
 						if (variables.stopExport)
@@ -1659,11 +1687,12 @@ namespace CalnoTro
 					variables.mboxfile = Filenode.FullPath;
 					var pathparts = Filenode.Tag.Split(Path.DirectorySeparatorChar);
 					string mboxname = Path.GetFileNameWithoutExtension(Filenode.FullPath);
-					foreach (var part in pathparts)
+					for (int i = 0; i < pathparts.Length; i++)
 					{
-						// Mirroring stops at the Tag part equal to the source's own name, so the
-						// output file is not placed inside a folder of the same name.
-						if (part == mboxname)
+						var part = pathparts[i];
+						// Mirroring stops at the last Tag part when it is the source's own name, so
+						// the output file is not placed inside a folder of the same name.
+						if (i == pathparts.Length - 1 && part == mboxname)
 						{
 							break;
 						}
@@ -1704,11 +1733,9 @@ namespace CalnoTro
 								Directory.CreateDirectory(newtbdir);
 							}
 						}
-						// Removes the last directory's name to place the mbox file beside it.
-						// Example: ".../A.sbd/B.sbd" becomes ".../A.sbd/" + "/" + "Inbox.mbox".
-						// Replace removes every occurrence of that name in the path, not just the
-						// last.
-						destpath = newtbdir.Replace(Path.GetFileName (newtbdir), "") + Path.DirectorySeparatorChar + mbxname + variables.ext;
+						// Takes the last directory off to place the mbox file beside it.
+						// Example: ".../A.sbd/B.sbd" becomes ".../A.sbd" + "/" + "Inbox.mbox".
+						destpath = Path.GetDirectoryName (newtbdir) + Path.DirectorySeparatorChar + mbxname + variables.ext;
 					}
 					// FileMode.Create truncates an existing output file, so a rerun rewrites the
 					// mbox rather than appending.
@@ -1727,13 +1754,14 @@ namespace CalnoTro
 							variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 							variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath); 
-							variables.totItenCountlist.Insert(variables.fileCount, 0);
+							lock (variables.totItenCountlist)
+								variables.totItenCountlist.Insert(variables.fileCount, 0);
 							variables.fileCountdisp = variables.fileCountdisp + 1;
 
-							MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+							using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 							MailMessage msg = null;
 
-							new Thread(new ThreadStart(countingmbox)).Start();
+							new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 							try
 							{
 								if (variables.stopExport)
@@ -1769,7 +1797,8 @@ namespace CalnoTro
 								catch
 								{
 									msg = mboxReader.ReadNextMessage();
-									msg.BodyEncoding = Encoding.UTF8;
+									if (msg != null)
+										msg.BodyEncoding = Encoding.UTF8;
 									continue;
 								}
 								// After writing an item, check whether the export was stopped
@@ -1827,9 +1856,10 @@ namespace CalnoTro
 					variables.mboxfile = Filenode.FullPath;
 					var pathparts = Filenode.Tag.Split(Path.DirectorySeparatorChar);
 					string mboxname = Path.GetFileNameWithoutExtension(Filenode.FullPath);
-					foreach (var part in pathparts)
+					for (int i = 0; i < pathparts.Length; i++)
 					{
-						if (part == mboxname)
+						var part = pathparts[i];
+						if (i == pathparts.Length - 1 && part == mboxname)
 						{
 							break;
 						}
@@ -1850,12 +1880,13 @@ namespace CalnoTro
 					variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 					variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-					variables.totItenCountlist.Insert(variables.fileCount, 0);
+					lock (variables.totItenCountlist)
+						variables.totItenCountlist.Insert(variables.fileCount, 0);
 					variables.fileCountdisp = variables.fileCountdisp + 1;
 
-				MboxStorageReader mboxfileReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+				using MboxStorageReader mboxfileReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 				MailMessage mailmsg = null;
-				new Thread(new ThreadStart(countingmbox)).Start();
+				new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 				if (variables.stopExport)
 					break;
 				try
@@ -1893,7 +1924,8 @@ namespace CalnoTro
 					catch
 					{
 						mailmsg = mboxfileReader.ReadNextMessage();
-						mailmsg.BodyEncoding = Encoding.UTF8;
+						if (mailmsg != null)
+							mailmsg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 
@@ -1910,7 +1942,8 @@ namespace CalnoTro
 					catch
 					{
 						mailmsg = mboxfileReader.ReadNextMessage();
-						mailmsg.BodyEncoding = Encoding.UTF8;
+						if (mailmsg != null)
+							mailmsg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 
@@ -1927,7 +1960,8 @@ namespace CalnoTro
 					catch
 					{
 						mailmsg = mboxfileReader.ReadNextMessage();
-						mailmsg.BodyEncoding = Encoding.UTF8;
+						if (mailmsg != null)
+							mailmsg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 
@@ -2050,11 +2084,12 @@ namespace CalnoTro
 				variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 				variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-				variables.totItenCountlist.Insert(variables.fileCount, 0);
+				lock (variables.totItenCountlist)
+					variables.totItenCountlist.Insert(variables.fileCount, 0);
 				variables.fileCountdisp = variables.fileCountdisp + 1;
 
-				MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
-				new Thread(new ThreadStart(countingmbox)).Start();
+				using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+				new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 
 				if (variables.stopExport)
 					break;
@@ -2080,7 +2115,8 @@ namespace CalnoTro
 					catch
 					{
 						msg = mboxReader.ReadNextMessage();
-						msg.BodyEncoding = Encoding.UTF8;
+						if (msg != null)
+							msg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 					try
@@ -2180,13 +2216,14 @@ namespace CalnoTro
 				variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 				variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-				variables.totItenCountlist.Insert(variables.fileCount, 0);
+				lock (variables.totItenCountlist)
+					variables.totItenCountlist.Insert(variables.fileCount, 0);
 				variables.fileCountdisp = variables.fileCountdisp + 1;
 
-				MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+				using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
 				if (variables.stopExport)
 					break;
-				new Thread(new ThreadStart(countingmbox)).Start();
+				new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 				try
 				{
 					msg = mboxReader.ReadNextMessage();
@@ -2208,7 +2245,8 @@ namespace CalnoTro
 					catch
 					{
 						msg = mboxReader.ReadNextMessage();
-						msg.BodyEncoding = Encoding.UTF8;
+						if (msg != null)
+							msg.BodyEncoding = Encoding.UTF8;
 						continue;
 					}
 					if (variables.stopExport)
@@ -2279,11 +2317,12 @@ namespace CalnoTro
 				variables.totExportedCountlist.Insert(variables.fileCount, 0);
 
 				variables.mboxfilesList.Insert(variables.fileCount, Filenode.FullPath);
-				variables.totItenCountlist.Insert(variables.fileCount, 0);
+				lock (variables.totItenCountlist)
+					variables.totItenCountlist.Insert(variables.fileCount, 0);
 				variables.fileCountdisp = variables.fileCountdisp + 1;
 
-				MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
-				new Thread(new ThreadStart(countingmbox)).Start();
+				using MboxStorageReader mboxReader = new MboxrdStorageReader(new FileStream(Filenode.FullPath, FileMode.Open, FileAccess.Read), false);
+				new Thread(new ParameterizedThreadStart(countingmbox)).Start(variables.fileCount);
 				string savepath1 = null;
 				try
 				{
@@ -2425,9 +2464,9 @@ namespace CalnoTro
 						}
 
 						string attachment_name = string.Empty;
-						try
+						foreach (MapiAttachment attachment in mapi.Attachments)
 						{
-							foreach (MapiAttachment attachment in mapi.Attachments)
+							try
 							{
 								string attachedFileName = string.Empty;
 								if (attachment.LongFileName != null)
@@ -2448,7 +2487,7 @@ namespace CalnoTro
 									attachment_name += attachedFileName;
 									attachment_name += "; ";
 								}
-								attachedFileName.Trim();
+								attachedFileName = attachedFileName.Trim();
 								attachedFileName = attachedFileName.Replace(':', '_');
 								attachedFileName = attachedFileName.Replace('*', '_');
 								attachedFileName = attachedFileName.Replace('?', '_');
@@ -2479,10 +2518,10 @@ namespace CalnoTro
 								}
 								attachment.Save(filepath1);
 							}
-						}
-						catch (Exception ex)
-						{
-							Debug.WriteLine(string.Format("{0} exception caught", ex));
+							catch (Exception ex)
+							{
+								Debug.WriteLine(string.Format("{0} exception caught", ex));
+							}
 						}
 						if (attachment_name.Length > 0)
 						{
@@ -2536,20 +2575,23 @@ namespace CalnoTro
 		}
 
 	//Counting Available Mail in Mbox
-		public static void countingmbox()
+		public static void countingmbox(object fileIndex)
 		{
-			// MBOX file count
-			int filetoGetCount = variables.fileCount;
+			// MBOX file count: the index that the export loop had when it started this thread
+			int filetoGetCount = (int)fileIndex;
 			int count = 0;
 
 			// Opens a second read-only stream on the same file, independent of the export reader,
 			// so counting does not move the export's read position.
-			MboxrdStorageReader mboxFileReader = new MboxrdStorageReader(new FileStream(variables.mboxfilesList[filetoGetCount], FileMode.Open, FileAccess.Read),false);
+			using MboxrdStorageReader mboxFileReader = new MboxrdStorageReader(new FileStream(variables.mboxfilesList[filetoGetCount], FileMode.Open, FileAccess.Read),false);
 				count = mboxFileReader.GetTotalItemsCount ();
 			
 				// Set at the file's own index, which the export loop's 0 placeholder holds, even
-				// when the export has already moved on to a later file.
-				variables.totItenCountlist[filetoGetCount] = count;
+				// when the export has already moved on to a later file. The list is locked while
+				// the export loop inserts into it, and is empty again once Back has cleared it.
+				lock (variables.totItenCountlist)
+					if (filetoGetCount < variables.totItenCountlist.Count)
+						variables.totItenCountlist[filetoGetCount] = count;
 			
 		}
 		/// <summary>
@@ -2580,10 +2622,9 @@ namespace CalnoTro
 
 						try
 						{
-							// The subject is written as is, without removing quotes. A subject
-							// that contains a double quote breaks the field boundary in the
-							// output.
-							strEmailAsCSVRecord += cQuotes + mapiMessageObj.Subject + cQuotes + cComma;
+							// Quotes are removed from the subject as from the other fields,
+							// because fields are quoted with no escaping.
+							strEmailAsCSVRecord += cQuotes + mapiMessageObj.Subject.Replace("\"", "") + cQuotes + cComma;
 						}
 						catch
 						{
@@ -2684,7 +2725,7 @@ namespace CalnoTro
 								attachedFiles += attachedFileName;
 								attachedFiles += "; ";
 
-								attachedFileName.Trim();
+								attachedFileName = attachedFileName.Trim();
 								attachedFileName = attachedFileName.Replace(':', '_');
 								attachedFileName = attachedFileName.Replace('*', '_');
 								attachedFileName = attachedFileName.Replace('?', '_');

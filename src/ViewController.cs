@@ -146,10 +146,9 @@ namespace CalnoTro
                 {
                     same = false;
                 }
-                // This is a substring match, not an equality test. A stored path that merely
-                // contains the given path also counts as already listed. With an empty list, Find
-                // returns null, so the result is false.
-                if(variables.selectedPaths.Find(x => x.MBOXPath.Contains(path)) == null)
+                // Only the same path counts as already listed. With an empty list, Find returns
+                // null, so the result is false.
+                if(variables.selectedPaths.Find(x => x.MBOXPath == path) == null)
                 {
                     same = false;
                 }
@@ -477,6 +476,8 @@ namespace CalnoTro
                     Timer t1 = new Timer() { Interval =1000, Enabled = true };
                     t1.Elapsed += new ElapsedEventHandler(exportTimer_Elapsed);
                     t1.Start();
+                    // Released once the completion handler above has run.
+                    Exportbgw.RunWorkerCompleted += (s, e) => t1.Dispose();
                     // Must be set before the worker starts so the first timer tick already has the
                     // right scale.
                     exportProgress.MaxValue = variables.selectedFiles.Count;
@@ -706,14 +707,14 @@ namespace CalnoTro
                                 }
                                 else
                                 {
-                                    FileStream fileStream1 = new FileStream(path.MBOXPath, FileMode.Open, FileAccess.Read);
+                                    using FileStream fileStream1 = new FileStream(path.MBOXPath, FileMode.Open, FileAccess.Read);
                                     try
                                     {
 
                                         // Files with other extensions are kept only if the reader
                                         // can open them and read a first message. Any exception,
                                         // including an empty file, silently leaves the file out.
-                                        Aspose.Email.Storage.Mbox.MboxrdStorageReader inputReader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(path.MBOXPath, false);
+                                        using Aspose.Email.Storage.Mbox.MboxrdStorageReader inputReader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(path.MBOXPath, false);
                                         var subChk = inputReader.ReadNextMessage().Subject;
 
                                         nodeTree.Tab2TableList.Add(new Node(path.MBOXPath, Path.GetFileName(path.SourcePath), path.MBOXPath));
@@ -795,11 +796,11 @@ namespace CalnoTro
                 }
                 else
                 {
-                    FileStream fileStream1 = new FileStream(item, FileMode.Open, FileAccess.Read);
+                    using FileStream fileStream1 = new FileStream(item, FileMode.Open, FileAccess.Read);
                     try
                     {
 
-                        Aspose.Email.Storage.Mbox.MboxrdStorageReader inputReader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(item, false);
+                        using Aspose.Email.Storage.Mbox.MboxrdStorageReader inputReader = new Aspose.Email.Storage.Mbox.MboxrdStorageReader(item, false);
                         var subChk = inputReader.ReadNextMessage().Subject;
 
                         n.Tab2TableList.Add(new Node(Path.GetFileName(item), n.Tag + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(item), item));
@@ -1293,7 +1294,8 @@ namespace CalnoTro
                 variables.fileCount = 0;
                 variables.exportStatlist.Clear();
                 variables.totExportedCountlist.Clear();
-                variables.totItenCountlist.Clear();
+                lock (variables.totItenCountlist)
+                    variables.totItenCountlist.Clear();
                 variables.emailCount = 0;
                 variables.mboxfilesList.Clear();
                 variables.fileCountdisp = 0;

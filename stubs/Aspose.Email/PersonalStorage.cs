@@ -12,7 +12,7 @@ namespace Aspose.Email.Storage.Pst
 {
     public enum FileFormatVersion { Unicode }
 
-    public class PersonalStorage
+    public class PersonalStorage : IDisposable
     {
         internal class FolderData
         {
@@ -43,6 +43,12 @@ namespace Aspose.Email.Storage.Pst
         public FolderInfo RootFolder => new FolderInfo(this, root);
 
         internal void Write() => File.WriteAllText(path, JsonSerializer.Serialize(root));
+
+        /// <summary>Every change is already written through and no file is kept open, so there is
+        /// nothing left to write or release.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class FolderInfo

@@ -1,6 +1,7 @@
 // Replacement for iText 7 over PdfSharpCore: only the members that Export.savetoPDF calls. A
-// PdfDocument made from a reader and a writer copies the read PDF to the writer's path on Close,
-// with the files added by AddFileAttachment embedded in it (the catalog's EmbeddedFiles name tree).
+// PdfWriter opens its file when it is made, as iText's does; a PdfDocument made from a reader and
+// a writer copies the read PDF into it on Close, with the files added by AddFileAttachment
+// embedded in it (the catalog's EmbeddedFiles name tree), and closes it.
 // PdfSharpCore writes PDF 1.4 at the most, so the version asked of WriterProperties is not applied.
 using System.Collections.Generic;
 using PdfSharpCore.Pdf;
@@ -33,15 +34,15 @@ namespace iText.Kernel.Pdf
         internal string Path { get; }
     }
 
-    /// <summary>The path that the document is written to when it is closed.</summary>
+    /// <summary>The file that the document is written to when it is closed.</summary>
     public class PdfWriter
     {
         public PdfWriter(string filename, WriterProperties properties)
         {
-            Path = filename;
+            Stream = new System.IO.FileStream(filename, System.IO.FileMode.Create);
         }
 
-        internal string Path { get; }
+        internal System.IO.Stream Stream { get; }
     }
 
     public class PdfDocument
@@ -49,6 +50,7 @@ namespace iText.Kernel.Pdf
         readonly PdfReader reader;
         readonly PdfWriter writer;
         readonly SortedDictionary<string, Filespec.PdfFileSpec> attachments = new SortedDictionary<string, Filespec.PdfFileSpec>(System.StringComparer.Ordinal);
+        bool closed;
 
         public PdfDocument(PdfReader reader, PdfWriter writer)
         {
@@ -58,8 +60,12 @@ namespace iText.Kernel.Pdf
 
         public void AddFileAttachment(string key, Filespec.PdfFileSpec fs) => attachments[key] = fs;
 
+        /// <summary>Writes and closes the writer's file; once closed, does nothing.</summary>
         public void Close()
         {
+            if (closed)
+                return;
+            closed = true;
             var pdf = PdfSharpCore.Pdf.IO.PdfReader.Open(reader.Path, PdfDocumentOpenMode.Modify);
             var names = new PdfArray(pdf);
             foreach (var (key, spec) in attachments)
@@ -84,7 +90,7 @@ namespace iText.Kernel.Pdf
             var nameDictionary = new PdfSharpCore.Pdf.PdfDictionary(pdf);
             nameDictionary.Elements["/EmbeddedFiles"] = tree;
             pdf.Internals.Catalog.Elements["/Names"] = nameDictionary;
-            pdf.Save(writer.Path);
+            pdf.Save(writer.Stream, true);
         }
     }
 }

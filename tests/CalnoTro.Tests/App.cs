@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -59,6 +60,10 @@ namespace CalnoTro.Tests
                 Thread.Sleep(50);
             return opened;
         }
+
+        /// <summary>The paths of the files that the program holds open.</summary>
+        public string[] OpenFiles() =>
+            new DirectoryInfo("/proc/" + process.Id + "/fd").GetFileSystemInfos().Select(fd => fd.LinkTarget).Where(target => target != null).ToArray();
 
         public void Send(params string[] lines)
         {

@@ -25,6 +25,8 @@ namespace CalnoTro.Tests
         {
             ExportTests.ToOptions(app, ExportTests.Mail(app.Home));
             ExportTests.Export(app, options);
+            // A message that can't be saved ends its mailbox, not the export.
+            Assert.Single(Directory.GetFiles(Path.Combine(ExportTests.Output(app.Desktop), "mail", "sub", "Archive")));
             return Path.Combine(ExportTests.Output(app.Desktop), "mail", "Inbox");
         }
 

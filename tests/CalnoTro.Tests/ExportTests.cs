@@ -12,11 +12,14 @@ namespace CalnoTro.Tests
     public class ExportTests
     {
         /// <summary>mail/Inbox.mbox: a plain message, one with a non-ASCII subject, one with an
-        /// attachment; mail/sub/Archive.mbox: an HTML-only one with an attachment and an attached message.</summary>
+        /// attachment; mail/Long.mbox: one with a quoted word in its subject, then one whose subject
+        /// is too long for a file name; mail/sub/Archive.mbox, exported after them: an HTML-only one
+        /// with an attachment and an attached message.</summary>
         internal static string Mail(string home)
         {
             string mail = Path.Combine(home, "mail");
             Data.Mailbox(mail, "Inbox.mbox", Data.Message(0), Data.Message(1, "Grüße aus Köln"), Data.Message(2, attachment: "notes.txt", cc: "Carol <carol@example.com>"));
+            Data.Mailbox(mail, "Long.mbox", Data.Message(5, "Say \"hi\""), Data.Message(6, new string('Ж', 200)));
             Data.Mailbox(Path.Combine(mail, "sub"), "Archive.mbox", Data.Message(3, attachment: "report.txt", html: "<style>p{color:red}</style><p>Hi</p><p>There</p>", attachedMessage: Data.Message(4, "Forwarded")));
             return mail;
         }
@@ -66,6 +69,7 @@ namespace CalnoTro.Tests
             string eml = File.ReadAllText(Path.Combine(inbox, "alice@example.com-Message 0-" + Date(0, "yyyy-MM-dd") + "[0].eml"));
             Assert.Contains("Subject: Message 0", eml);
             Assert.Contains("\nFrom here a line.\n>From the quoted line.\n", eml);
+            // A message that can't be saved ends its mailbox, not the export.
             Assert.Single(Directory.GetFiles(Path.Combine(output, "mail", "sub", "Archive"), "*.eml"));
 
             string log = File.ReadAllText(LogPath(app));
@@ -102,7 +106,7 @@ namespace CalnoTro.Tests
             app.Send("click Back");
             Export(app, "set exportType MHT");
             string again = Output(app.Desktop);
-            Assert.Contains("table ExportTable - 2 row(s)", app.Show());
+            Assert.Contains("table ExportTable - 3 row(s)", app.Show());
             var mht = MimeMessage.Load(Path.Combine(again, "mail", "Inbox", "Grüße aus Köln-" + Date(1, "dd-MM-yyyy") + "[1].mht"));
             Assert.Equal("Grüße aus Köln", mht.Subject);
             Assert.Contains("<b>Subject:</b> Gr&#252;&#223;e aus K&#246;ln<br>", mht.HtmlBody);
@@ -124,11 +128,15 @@ namespace CalnoTro.Tests
         {
             string profile = null;
             using var app = new App(home => Directory.CreateDirectory(profile = Path.Combine(home, "Library/Thunderbird/Profiles/p1.default")));
-            ToOptions(app, Mail(app.Home));
+            string mail = Mail(app.Home);
+            // A folder named like the mailbox beside it.
+            Data.Mailbox(Path.Combine(mail, "Inbox"), "Inbox.mbox", Data.Message(7));
+            ToOptions(app, mail);
             Export(app, "set exportType MBOX");
             string output = Output(app.Desktop);
             string inbox = Path.Combine(output, "mail", "Inbox.mbox");
             Assert.Equal(new[] { "Message 0", "Grüße aus Köln", "Message 2" }, Subjects(inbox));
+            Assert.Equal(new[] { "Message 7" }, Subjects(Path.Combine(output, "mail", "Inbox", "Inbox.mbox")));
             Assert.Contains("\n>From here a line.\n>>From the quoted line.\n", File.ReadAllText(inbox));
             Assert.Equal(new[] { "Message 3" }, Subjects(Path.Combine(output, "mail", "sub", "Archive.mbox")));
 
@@ -137,6 +145,7 @@ namespace CalnoTro.Tests
             string local = Output(Path.Combine(profile, "Mail", "Local Folders"));
             string sbd = Path.Combine(local, "MBOXWizard_" + Path.GetFileName(local) + ".sbd", "mail.sbd");
             Assert.Equal(3, Subjects(Path.Combine(sbd, "Inbox.mbox")).Length);
+            Assert.Equal(new[] { "Message 7" }, Subjects(Path.Combine(sbd, "Inbox.sbd", "Inbox.mbox")));
             Assert.Equal(new[] { "Message 3" }, Subjects(Path.Combine(sbd, "sub.sbd", "Archive.mbox")));
         }
 
@@ -153,6 +162,7 @@ namespace CalnoTro.Tests
             Assert.Contains(",\"Grüße aus Köln\",\"Body of message 1.\nFrom here a line.\n>From the quoted line.\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"\",\r\n", csv);
             Assert.EndsWith(",\"Message 2\",\"Body of message 2.\nFrom here a line.\n>From the quoted line.\",\"alice@example.com\",\"Bob Receiver\",\"Carol\",\"notes.txt; \",\"" + attachments + "\",", csv);
             Assert.Equal("Content of notes.txt", File.ReadAllText(Path.Combine(attachments, "notes.txt")));
+            Assert.Contains(",\"Say hi\",", File.ReadAllText(Path.Combine(output, "mail", "Long.csv")));
             // An HTML-only body as text, without its style rules.
             string archive = File.ReadAllText(Path.Combine(output, "mail", "sub", "Archive.csv"));
             Assert.Contains(",\"Message 3\",\"Hi\nThere\n\",\"alice@example.com\",\"Bob Receiver\",\"\",\"report.txt; Forwarded; \",", archive);

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using MailKit;
 using Xunit;
 
@@ -22,9 +23,12 @@ namespace CalnoTro.Tests
             string mail = ExportTests.Mail(app.Home);
             Data.Mailbox(mail, "Big.mbox", 30);
             ExportTests.ToOptions(app, mail);
-            app.Send("set exportType IMAP", "set emailAddress " + Dovecot.User, "set passWord " + Dovecot.Password, "set imapHost 127.0.0.1", "set imapPort " + server.Port);
-            Assert.Contains("Demo version will convert upto 25 emails", ExportTests.Export(app));
-            // The progress of an upload is refreshed every second.
+            app.Send("set exportType IMAP", "set emailAddress " + Dovecot.User, "set passWord " + Dovecot.Password, "set imapHost 127.0.0.1", "set imapPort " + server.Port, "click Next");
+            app.WaitFor("Alert: Conversion Completed");
+            Assert.Contains("Demo version will convert upto 25 emails", app.WaitFor("Buttons:"));
+            // The progress of an upload is refreshed every second until the completion alert is answered.
+            Thread.Sleep(1500);
+            app.Send("");
             app.ShowUntil(" | 30 | 25 | Completed");
 
             using var client = new MailKit.Net.Imap.ImapClient();

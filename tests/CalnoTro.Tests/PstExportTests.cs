@@ -29,7 +29,7 @@ namespace CalnoTro.Tests
             var root = Root(Path.Combine(ExportTests.Output(app.Desktop), "BrimeRelConvertedPST.pst"));
             Assert.Equal(new[] { "mail" }, Folders(root));
             var folder = Folder(root, "mail");
-            Assert.Equal(new[] { "Inbox", "sub" }, Folders(folder));
+            Assert.Equal(new[] { "Inbox", "Long", "sub" }, Folders(folder));
             Assert.Equal(3, Messages(Folder(folder, "Inbox")));
             var sub = Folder(folder, "sub");
             Assert.Equal(new[] { "Archive", "Big" }, Folders(sub));

@@ -80,6 +80,8 @@ namespace CalnoTro.Tests
             string tree = ToTree(app);
             Assert.Contains("outline Tab2Table - 6 row(s)\n  0  [x] Files/Folders Selected\n  1    [x] " + Path.Combine(app.Home, "a.mbox")
                 + "\n  2    [x] " + other + "\n  3    [x] " + mail + "\n  4      [x] sub\n  5        [x] b.mbox\n", tree);
+            // The files read to find out whether they are mailboxes are closed again.
+            Assert.DoesNotContain(app.OpenFiles(), path => path.StartsWith(app.Home));
 
             app.Send("click Back", "click Remove All");
             AddFiles(app, junk);
