@@ -25,9 +25,10 @@ namespace CalnoTro.Tests
         {
             ExportTests.ToOptions(app, ExportTests.Mail(app.Home));
             ExportTests.Export(app, options);
+            string output = ExportTests.Output(app.Desktop);
             // A message that can't be saved ends its mailbox, not the export.
-            Assert.Single(Directory.GetFiles(Path.Combine(ExportTests.Output(app.Desktop), "mail", "sub", "Archive")));
-            return Path.Combine(ExportTests.Output(app.Desktop), "mail", "Inbox");
+            Assert.Single(Directory.GetFiles(Path.Combine(output, "mail", "sub", "Archive")));
+            return Path.Combine(output, "mail", "Inbox");
         }
 
         static string Name(int number, string subject, string extension) =>
